@@ -1,0 +1,148 @@
+using System;
+using System.Net;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using GalaSoft.MvvmLight.Command;
+using TaldeNex.Neurons.Framework.Helpers;
+using System.IO;
+using TaldeNex.Neurons.ServerModel;
+using System.ServiceModel.Syndication;
+using System.Net.NetworkInformation;
+
+namespace TaldeNex.Neurons.Framework
+{
+    public class WebRequestMaker : IWebRequestMaker
+    {
+        [Dependency]
+        public INetworkStatusProvider NetworkStatusProvider { get; set; }
+
+        /// <summary>
+        /// Calls onCompleted with the open response stream, or OnTimeoutOrTechFail. The
+        /// RequestState flags stop the guarded paths from calling back again once either has run.
+        /// When offline, OnTimeoutOrTechFail runs at once on the caller's thread.
+        /// </summary>
+        public void StartWithCredentialsAndTimeout(string requestUri, TimeSpan timeout, Action<Stream> onCompleted, Action OnTimeoutOrTechFail)
+        {
+            if (!this.NetworkStatusProvider.IsConnected)
+            {
+                OnTimeoutOrTechFail();
+                return;
+            }
+
+            var requestState = new RequestState();
+            var request = (HttpWebRequest) HttpWebRequest.Create(requestUri);
+
+            request.Method = "GET";
+            var ia = request.BeginGetResponse((result) =>
+            {
+                // WP7 Silverlight apears to be executing the callback immediately (i.e. when HaveResponse = false)
+                if (!request.HaveResponse)
+                {
+                    if (!requestState.WasFailureOrCompleteInvoked)
+                         OnTimeoutOrTechFail();
+                    requestState.WasFailureInvoked = true;
+                    return;
+                }
+
+                try
+                {
+                    WebResponse response = request.EndGetResponse(result);
+                    Stream d = response.GetResponseStream();
+
+                    // A response stream that cannot be read counts as a failure.
+                    if (d.CanRead)
+                    {
+                        if (!requestState.WasFailureOrCompleteInvoked)
+                        onCompleted(d);
+                        requestState.WasCompletedInvoked = true;
+                    }
+                    else 
+                    {
+                        if (!requestState.WasFailureOrCompleteInvoked)
+                         OnTimeoutOrTechFail();
+                        requestState.WasFailureInvoked = true;
+                    }
+                }
+                catch (Exception) // live tile thinks it's a good idea to cause a Invalid operation Exception...
+                {
+                    if (!requestState.WasFailureOrCompleteInvoked)
+                        OnTimeoutOrTechFail();
+                    requestState.WasFailureInvoked = true;
+                }
+            }, null);
+
+            // The timer fails the request only if no response has arrived and no callback has run.
+            // The flag is set before Abort's own callback can see it, so that callback skips its
+            // failure call.
+            DispatcherTimerHelper.On(timeout, () =>
+            {
+                if (!request.HaveResponse && !requestState.WasFailureOrCompleteInvoked)
+                {
+                    request.Abort();
+                    requestState.WasFailureInvoked = true;
+                    OnTimeoutOrTechFail();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Has no timeout. The caller's state comes back as AsyncState. A null stream with a null
+        /// exception means the phone was offline.
+        /// </summary>
+        public void Start2(string URL, Action<Stream, Exception, object> End, object state)
+        {
+            if (this.NetworkStatusProvider.IsConnected)
+            {
+                var request = (HttpWebRequest)HttpWebRequest.Create(URL);
+                request.BeginGetResponse((result) =>
+                {
+                    WebResponse response = null;
+                    try
+                    {
+                        response = request.EndGetResponse(result);
+                    }
+                    catch (Exception e)
+                    {
+                        End(null, e, result.AsyncState);
+                        return;
+                    }
+                    End(response.GetResponseStream(), null, result.AsyncState);
+                }, state);
+            }
+            else 
+            {
+                End(null, null, state);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shared by the response callback and the timeout. WasFailureOrCompleteInvoked becomes true
+    /// once either flag is set.
+    /// </summary>
+    public class RequestState
+    {
+        public bool WasFailureOrCompleteInvoked { get { return WasCompletedInvoked || WasFailureInvoked; } }
+
+        bool wasFailureInvoked;
+        public bool WasFailureInvoked
+        {
+            get { return wasFailureInvoked; }
+            set { wasFailureInvoked = value; }
+        }
+
+        bool wasCompletedInvoked;
+        public bool WasCompletedInvoked
+        {
+            get { return wasCompletedInvoked; }
+            set { wasCompletedInvoked = value; }
+        }
+
+
+    }
+
+
+
+}

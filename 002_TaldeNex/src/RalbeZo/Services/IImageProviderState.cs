@@ -1,0 +1,11 @@
+using System;
+using System.Windows.Media;
+
+namespace TaldeNex.RalbeZo.Services
+{
+    public class IImageProviderState
+    {
+        public Action<ImageSource, object> Action;
+        public object State;
+    }
+}

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.Neurons.Framework.AppSpecific;

@@ -8,7 +8,6 @@ using System.Windows.Media.Imaging;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.Neurons.Framework.Helpers;
 using TaldeNex.Neurons.Pages.Main;
-using TaldeNex.Neurons.Pages.Main.Pivots;
 using TaldeNex.Neurons.ServerModel;
 
 namespace TaldeNex.Neurons

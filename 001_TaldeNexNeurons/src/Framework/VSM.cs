@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.ComponentModel;
 using GalaSoft.MvvmLight.Command;
 using TaldeNex.Neurons.Framework.Helpers;

@@ -2,8 +2,6 @@ using System;
 using System.Net;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using GalaSoft.MvvmLight.Command;
 using TaldeNex.Neurons.Framework.Helpers;
 using System.IO;

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using TaldeNex.Neurons.Framework;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;

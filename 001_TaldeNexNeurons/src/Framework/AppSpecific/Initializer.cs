@@ -37,6 +37,9 @@ namespace TaldeNex.Neurons.Framework.AppSpecific
             foreach (var serviceType in serviceTypes)
             {
                 var service = ((IAppService)IoC.Get(serviceType));
+                // The container keeps the started service alive: the messenger holds its
+                // recipients weakly.
+                IoC.Register(serviceType, service);
                 service.StartService();
             }   
         }

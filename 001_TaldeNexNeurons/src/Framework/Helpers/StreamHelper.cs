@@ -1,5 +1,4 @@
 using System.IO;
-using System.Windows.Media.Effects;
 using System.Windows.Controls;
 using TaldeNex.Neurons.ServerModel;
 using System.Text;

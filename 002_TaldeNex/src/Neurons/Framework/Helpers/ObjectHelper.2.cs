@@ -1,6 +1,5 @@
 using System;
 using GalaSoft.MvvmLight.Messaging;
-using GalaSoft.MvvmLight.Threading;
 
 
 namespace TaldeNex.Neurons.Framework.Helpers

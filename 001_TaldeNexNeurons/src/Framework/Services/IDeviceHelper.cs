@@ -1,0 +1,7 @@
+namespace TaldeNex.Neurons.Framework.Services
+{
+    public interface IDeviceHelper
+    {
+        bool GetIsInEmulator();
+    }
+}

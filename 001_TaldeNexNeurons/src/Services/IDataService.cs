@@ -1,0 +1,11 @@
+using System;
+using TaldeNex.Neurons.ServerModel;
+
+namespace TaldeNex.Neurons.Services
+{
+    public interface IDataService
+    {
+        void WithRootRssItem(Action<RssRootItem> action);
+        RssRootItem DeserializeStreamToBusinessObject(string json);
+    }
+}

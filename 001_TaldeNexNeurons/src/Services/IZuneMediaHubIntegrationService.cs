@@ -1,0 +1,9 @@
+using TaldeNex.Neurons.Pages.Main;
+
+namespace TaldeNex.Neurons.Services
+{
+    public interface IZuneMediaHubIntegrationService
+    {
+        void PlayingVideo(VideoItemViewModel video);
+    }
+}

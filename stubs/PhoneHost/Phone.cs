@@ -1,0 +1,321 @@
+// Stand-in for the phone itself: it installs an app, starts it as the phone does, and takes the
+// user's taps as commands. Each app runs in a load context of its own, so its static state
+// (container, messenger, view models) starts fresh at each start, as a new process would.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using System.Xml.Linq;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using Microsoft.SilverlightMediaFramework.Core;
+using Web.StandIn;
+using WindowsPhone.StandIn;
+
+namespace PhoneHost
+{
+    public class Phone : IDisposable
+    {
+        private static readonly Dictionary<string, string> Apps = new Dictionary<string, string>
+        {
+            { "neurons", "TaldeNex.Neurons" },
+            { "ralbezo", "TaldeNex.RalbeZo" },
+        };
+
+        private readonly string _assemblyName;
+        private readonly string _launchQuery;
+        private readonly TextWriter _output;
+        private readonly bool _ownsWeb;
+        private Assembly _assembly;
+        private PhoneApplicationService _service;
+
+        public Phone(string app, string launchQuery = null, string storage = null, WebReplacement web = null, TextWriter output = null)
+        {
+            if (!Apps.TryGetValue(app, out _assemblyName)) throw new ArgumentException("Unknown app " + app + "; installed: " + string.Join(", ", Apps.Keys));
+            _launchQuery = launchQuery;
+            _output = output;
+            _ownsWeb = web == null;
+            Web = web ?? new WebReplacement();
+            Storage = storage ?? Path.Combine(Path.GetTempPath(), "TaldeNex-phone", app);
+        }
+
+        public WebReplacement Web { get; private set; }
+        public string Storage { get; private set; }
+        public Application App { get; private set; }
+        public bool IsRunning { get; private set; }
+        /// <summary>Every line the phone printed since the start.</summary>
+        public List<string> Printed { get; private set; }
+
+        public PhoneApplicationFrame Frame
+        {
+            get { return App == null ? null : (PhoneApplicationFrame)App.GetType().GetProperty("RootFrame").GetValue(App); }
+        }
+
+        public PhoneApplicationPage Page { get { return Frame == null ? null : Frame.Content as PhoneApplicationPage; } }
+
+        private static System.Windows.Threading.Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
+
+        /// <summary>Starts the app as the phone does: Application, Launching, the first page.</summary>
+        public void Start()
+        {
+            Printed = new List<string>();
+            Deployment.Reset();
+            MessageBox.Shown.Clear();
+            Microsoft.Devices.MediaHistory.Reset();
+            PhoneLog.Printed -= OnPrinted;
+            PhoneLog.Printed += OnPrinted;
+            System.IO.IsolatedStorage.IsolatedStorageSettings.Folder = Storage;
+            Web.UseAsProxy();
+            Dispatcher.UnhandledException += OnUnhandled;
+            IsRunning = true;
+            var context = new AppLoadContext(_assemblyName);
+            _assembly = context.LoadFromAssemblyName(new AssemblyName(_assemblyName));
+            Guard(() =>
+            {
+                App = (Application)Activator.CreateInstance(_assembly.GetType(_assemblyName + ".App", true));
+                _service = PhoneApplicationService.Current;
+                _service.RaiseLaunching();
+                var manifest = XDocument.Parse(ReadResource("Properties/WMAppManifest.xml"));
+                var page = manifest.Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
+                Frame.Navigate(new Uri("/" + page.TrimStart('/') + (string.IsNullOrEmpty(_launchQuery) ? "" : "?" + _launchQuery), UriKind.Relative));
+            });
+            Settle();
+        }
+
+        private string ReadResource(string path)
+        {
+            using (var stream = _assembly.GetManifestResourceStream(path))
+                return new StreamReader(stream).ReadToEnd();
+        }
+
+        private void OnPrinted(string line)
+        {
+            Printed.Add(line);
+            if (_output != null) _output.WriteLine(line);
+        }
+
+        private void Print(string line) { PhoneLog.Print(line); }
+
+        private void OnUnhandled(Exception ex)
+        {
+            if (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+            var handled = false;
+            try { handled = App != null && App.RaiseUnhandledException(ex); }
+            catch (Exception inner) { ex = inner; }
+            if (handled || !IsRunning) return;
+            IsRunning = false;
+            if (ex.GetType().Name == "ApplicationExitException") Print("app closed");
+            else Print("app ended: unhandled " + ex.GetType().Name + ": " + ex.Message);
+        }
+
+        private void Guard(Action action)
+        {
+            if (!IsRunning) { Print("the app is not running"); return; }
+            try { action(); }
+            catch (Exception ex) { OnUnhandled(ex); }
+        }
+
+        private void Settle() { Dispatcher.Settle(TimeSpan.FromMilliseconds(150), () => Web.IsBusy); }
+
+        /// <summary>Runs one typed command; false when it is unknown.</summary>
+        public bool Run(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            switch (words[0])
+            {
+                case "show": Show(); return true;
+                case "wait": Wait(double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); return true;
+                case "tap": Tap(words[1], words.Length > 2 ? int.Parse(words[2]) : (int?)null); return true;
+                case "type":
+                    var enter = words.Last() == "enter" && words.Length > 2;
+                    Type(words[1], string.Join(" ", words.Skip(2).Take(words.Length - 2 - (enter ? 1 : 0))), enter);
+                    return true;
+                case "appbar": AppBar(int.Parse(words[1])); return true;
+                case "back": Back(); return true;
+                case "browse": Browse(words[1], words[2]); return true;
+                case "deactivate": Deactivate(); return true;
+                case "activate": Activate(); return true;
+                default: return false;
+            }
+        }
+
+        public void Wait(double seconds)
+        {
+            if (!IsRunning) return;
+            Dispatcher.Advance(TimeSpan.FromSeconds(seconds), TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
+        }
+
+        public object Find(string name)
+        {
+            var found = Page == null ? null : Page.FindName(name);
+            if (found == null && Page != null && Page.ApplicationBar != null)
+                found = Page.ApplicationBar.Buttons.OfType<ApplicationBarMenuItem>().FirstOrDefault(b => b.Text == name);
+            if (found == null) throw new ArgumentException("Nothing named " + name + " on this page.");
+            return found;
+        }
+
+        /// <summary>Taps a named element; on a list, its item at the index.</summary>
+        public void Tap(string name, int? index = null)
+        {
+            Guard(() =>
+            {
+                var element = Find(name);
+                var selector = element as Selector;
+                var items = element as ItemsControl;
+                if (index.HasValue && selector != null) selector.SelectedIndex = index.Value;
+                else if (index.HasValue && items != null) items.Containers[index.Value].RaiseTap();
+                else if (element is ApplicationBarMenuItem) ((ApplicationBarMenuItem)element).PerformClick();
+                else ((UIElement)element).RaiseTap();
+            });
+            Settle();
+        }
+
+        public void Type(string name, string text, bool pressEnter)
+        {
+            Guard(() => ((TextBox)Find(name)).Type(text, pressEnter));
+            Settle();
+        }
+
+        public void AppBar(int index)
+        {
+            Guard(() => ((ApplicationBarMenuItem)Page.ApplicationBar.Buttons[index]).PerformClick());
+            Settle();
+        }
+
+        /// <summary>The hardware Back key; on the first page it closes the app.</summary>
+        public void Back()
+        {
+            Guard(() =>
+            {
+                if (Frame.PressBack()) return;
+                _service.RaiseClosing();
+                App.RaiseExit();
+                IsRunning = false;
+                Print("app closed");
+            });
+            Settle();
+        }
+
+        public void Browse(string name, string url)
+        {
+            Guard(() => ((WebBrowser)Find(name)).Navigate(new Uri(url)));
+            Settle();
+        }
+
+        public void Deactivate()
+        {
+            Guard(() => { Print("app deactivated"); _service.RaiseDeactivated(); });
+            Settle();
+        }
+
+        public void Activate()
+        {
+            Guard(() => { Print("app activated"); _service.RaiseActivated(true); });
+            Settle();
+        }
+
+        /// <summary>Prints what a person would see: the page, its named elements, states and app bar.</summary>
+        public void Show()
+        {
+            if (!IsRunning || Page == null) { Print("screen: (no app)"); return; }
+            var page = Page;
+            Print("screen: " + page.Path);
+            var names = page.NameScope ?? new Dictionary<string, object>();
+            foreach (var pair in names)
+            {
+                var text = Describe(pair.Value);
+                if (text != null) Print("  " + pair.Key + ": " + text);
+            }
+            foreach (var element in new FrameworkElement[] { page }.Concat(page.Descendants()))
+            {
+                var groups = element.GetValue(VisualStateManager.VisualStateGroupsProperty) as IList;
+                if (groups == null) continue;
+                foreach (VisualStateGroup group in groups)
+                    Print("  state " + group.Name + ": " + (group.CurrentState == null ? "(none)" : group.CurrentState.Name));
+            }
+            if (page.ApplicationBar != null && page.ApplicationBar.IsVisible)
+            {
+                int i = 0;
+                foreach (ApplicationBarMenuItem button in page.ApplicationBar.Buttons)
+                    Print("  appbar " + i++ + ": " + button.Text + (button.IsEnabled ? "" : " (disabled)"));
+            }
+        }
+
+        private static string Describe(object element)
+        {
+            var framework = element as FrameworkElement;
+            var hidden = framework != null && framework.Visibility == Visibility.Collapsed ? " (hidden)" : "";
+            if (element is TextBlock) return "\"" + ((TextBlock)element).Text + "\"" + hidden;
+            if (element is TextBox) return "text box \"" + ((TextBox)element).Text + "\"" + hidden;
+            if (element is ButtonBase) return "button " + Texts(framework) + (((ButtonBase)element).IsEnabled ? "" : " (disabled)") + hidden;
+            if (element is Image) return "image " + Source(((Image)element).Source) + hidden;
+            if (element is MediaElement) return "media " + ((MediaElement)element).CurrentState + " " + ((MediaElement)element).Source + hidden;
+            if (element is WebBrowser) return "web browser " + ((WebBrowser)element).Source + hidden;
+            if (element is SMFPlayer)
+            {
+                var player = (SMFPlayer)element;
+                var item = player.Playlist == null ? null : player.Playlist.FirstOrDefault();
+                return "player " + player.PlayState + " " + (item == null ? "" : item.Title + " " + item.MediaSource) + hidden;
+            }
+            if (element is ItemsControl)
+            {
+                var items = (ItemsControl)element;
+                var lines = items.Containers.Select((c, i) => "\n    [" + i + "] " + Texts(c)).ToList();
+                var selected = element is Selector ? " selected " + ((Selector)element).SelectedIndex : "";
+                return items.Containers.Count + " items" + selected + hidden + string.Concat(lines);
+            }
+            if (element is ProgressBar) return "progress bar" + hidden;
+            return null;
+        }
+
+        private static string Source(System.Windows.Media.ImageSource source)
+        {
+            var bitmap = source as BitmapImage;
+            return bitmap == null || bitmap.UriSource == null ? "(none)" : bitmap.UriSource.OriginalString;
+        }
+
+        /// <summary>The texts and image sources an element holds, joined.</summary>
+        private static string Texts(FrameworkElement element)
+        {
+            var parts = new List<string>();
+            foreach (var e in new[] { element }.Concat(element.Descendants()))
+            {
+                if (e is TextBlock && !string.IsNullOrEmpty(((TextBlock)e).Text)) parts.Add(((TextBlock)e).Text);
+                else if (e is ContentControl && ((ContentControl)e).Content is string) parts.Add((string)((ContentControl)e).Content);
+                else if (e is Image) parts.Add("image " + Source(((Image)e).Source));
+            }
+            return string.Join(" | ", parts);
+        }
+
+        public void Dispose()
+        {
+            PhoneLog.Printed -= OnPrinted;
+            if (_ownsWeb) Web.Dispose();
+        }
+
+        /// <summary>
+        /// Loads the app and the packages it brings; the platform stand-in and .NET come from the
+        /// phone, shared.
+        /// </summary>
+        private class AppLoadContext : AssemblyLoadContext
+        {
+            private readonly string _folder = AppContext.BaseDirectory;
+
+            public AppLoadContext(string name) : base(name) { }
+
+            protected override Assembly Load(AssemblyName assemblyName)
+            {
+                if (assemblyName.Name == typeof(Application).Assembly.GetName().Name) return null;
+                var path = Path.Combine(_folder, assemblyName.Name + ".dll");
+                return File.Exists(path) ? LoadFromAssemblyPath(path) : null;
+            }
+        }
+    }
+}

@@ -1,0 +1,123 @@
+// Stand-in for the phone: Silverlight's data binding (path from DataContext or Source, follows
+// INotifyPropertyChanged, TwoWay writes back).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using System.Windows.Markup;
+
+namespace System.Windows.Data
+{
+    public enum BindingMode { OneWay, OneTime, TwoWay }
+
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
+        object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
+    }
+
+    public class Binding
+    {
+        public Binding() { }
+        public Binding(string path) { Path = new PropertyPath(path); }
+        public PropertyPath Path { get; set; }
+        public BindingMode Mode { get; set; }
+        public object Source { get; set; }
+        public string ElementName { get; set; }
+        public IValueConverter Converter { get; set; }
+        public object ConverterParameter { get; set; }
+    }
+
+    public class BindingExpression
+    {
+        private readonly DependencyObject _target;
+        private readonly DependencyProperty _property;
+        private readonly List<INotifyPropertyChanged> _watched = new List<INotifyPropertyChanged>();
+        private object _leafOwner;
+        private PropertyInfo _leafProperty;
+        private bool _updating;
+
+        internal BindingExpression(DependencyObject target, DependencyProperty property, Binding binding)
+        {
+            _target = target; _property = property; ParentBinding = binding;
+        }
+
+        public Binding ParentBinding { get; private set; }
+
+        internal bool UsesDataContext { get { return ParentBinding.Source == null && ParentBinding.ElementName == null; } }
+
+        private object Root
+        {
+            get
+            {
+                if (ParentBinding.Source != null) return ParentBinding.Source;
+                var element = _target as FrameworkElement;
+                if (element == null) return null;
+                if (ParentBinding.ElementName != null) return element.FindName(ParentBinding.ElementName);
+                // A binding of DataContext itself reads the parent's context.
+                if (_property == FrameworkElement.DataContextProperty) return element.Parent == null ? null : element.Parent.DataContext;
+                return element.DataContext;
+            }
+        }
+
+        internal void Refresh()
+        {
+            Detach();
+            object value = Root;
+            _leafOwner = null; _leafProperty = null;
+            var parts = ParentBinding.Path == null ? new string[0] : ParentBinding.Path.Path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var part in parts)
+            {
+                if (value == null) break;
+                var notify = value as INotifyPropertyChanged;
+                if (notify != null) { notify.PropertyChanged += OnSourceChanged; _watched.Add(notify); }
+                var property = value.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.Instance);
+                if (property == null) { value = null; break; }
+                _leafOwner = value; _leafProperty = property;
+                value = property.GetValue(value, null);
+            }
+            if (ParentBinding.Converter != null)
+                value = ParentBinding.Converter.Convert(value, _property.PropertyType, ParentBinding.ConverterParameter, System.Globalization.CultureInfo.CurrentCulture);
+            _updating = true;
+            try { _target.SetValueCore(_property, XamlReader.ConvertValue(value, _property.PropertyType)); }
+            finally { _updating = false; }
+        }
+
+        private void OnSourceChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (_target.Dispatcher.CheckAccess()) Refresh();
+            else _target.Dispatcher.BeginInvoke(Refresh);
+        }
+
+        internal void TargetChanged()
+        {
+            if (!_updating && ParentBinding.Mode == BindingMode.TwoWay) UpdateSource();
+        }
+
+        public void UpdateSource()
+        {
+            if (_leafOwner == null || _leafProperty == null || !_leafProperty.CanWrite) return;
+            object value = _target.GetValue(_property);
+            if (ParentBinding.Converter != null)
+                value = ParentBinding.Converter.ConvertBack(value, _leafProperty.PropertyType, ParentBinding.ConverterParameter, System.Globalization.CultureInfo.CurrentCulture);
+            _updating = true;
+            try { _leafProperty.SetValue(_leafOwner, XamlReader.ConvertValue(value, _leafProperty.PropertyType), null); }
+            finally { _updating = false; }
+        }
+
+        internal void Detach()
+        {
+            foreach (var notify in _watched) notify.PropertyChanged -= OnSourceChanged;
+            _watched.Clear();
+        }
+    }
+}
+
+namespace System.Windows
+{
+    public class PropertyPath
+    {
+        public PropertyPath(string path) { Path = path; }
+        public string Path { get; private set; }
+    }
+}

@@ -1,0 +1,360 @@
+// Stand-in for the phone: the System.Windows.Controls types that the apps and their XAML use.
+// Nothing is drawn; items controls build their items, buttons run their commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+
+namespace System.Windows.Controls
+{
+    public class Control : FrameworkElement
+    {
+        public static readonly DependencyProperty IsEnabledProperty =
+            DependencyProperty.Register("IsEnabled", typeof(bool), typeof(Control), new PropertyMetadata(true));
+
+        public bool IsEnabled { get { return (bool)GetValue(IsEnabledProperty); } set { SetValue(IsEnabledProperty, value); } }
+        public Brush Background { get; set; }
+        public Brush Foreground { get; set; }
+        public double FontSize { get; set; }
+        public FontFamily FontFamily { get; set; }
+
+        public event KeyEventHandler KeyDown;
+
+        public bool Focus() { return true; }
+
+        internal void RaiseKeyDown(Key key)
+        {
+            if (KeyDown != null) KeyDown(this, new KeyEventArgs(key));
+        }
+    }
+
+    /// <summary>A collection that makes its owner the parent of each element added.</summary>
+    public class UIElementCollection : Collection<UIElement>
+    {
+        private readonly FrameworkElement _owner;
+        internal UIElementCollection(FrameworkElement owner) { _owner = owner; }
+        protected override void InsertItem(int index, UIElement item) { base.InsertItem(index, item); _owner.AdoptChild(item); }
+    }
+
+    [ContentProperty("Children")]
+    public class Panel : FrameworkElement
+    {
+        public Panel() { Children = new UIElementCollection(this); }
+        public UIElementCollection Children { get; private set; }
+        public Brush Background { get; set; }
+        public override IEnumerable<FrameworkElement> LogicalChildren { get { return Children.OfType<FrameworkElement>(); } }
+    }
+
+    public class RowDefinition { public object Height { get; set; } }
+    public class ColumnDefinition { public object Width { get; set; } }
+
+    public class Grid : Panel
+    {
+        public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), null);
+        public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
+
+        public Grid() { RowDefinitions = new List<RowDefinition>(); ColumnDefinitions = new List<ColumnDefinition>(); }
+        public List<RowDefinition> RowDefinitions { get; private set; }
+        public List<ColumnDefinition> ColumnDefinitions { get; private set; }
+        public static void SetRow(UIElement element, int value) { element.SetValue(RowProperty, value); }
+        public static int GetRow(UIElement element) { return (int)element.GetValue(RowProperty); }
+        public static void SetColumn(UIElement element, int value) { element.SetValue(ColumnProperty, value); }
+        public static int GetColumn(UIElement element) { return (int)element.GetValue(ColumnProperty); }
+    }
+
+    public enum Orientation { Vertical, Horizontal }
+
+    public class StackPanel : Panel
+    {
+        public Orientation Orientation { get; set; }
+    }
+
+    [ContentProperty("Child")]
+    public class Border : FrameworkElement
+    {
+        private UIElement _child;
+        public UIElement Child { get { return _child; } set { _child = value; AdoptChild(value); } }
+        public Brush Background { get; set; }
+        public override IEnumerable<FrameworkElement> LogicalChildren { get { yield return _child as FrameworkElement; } }
+    }
+
+    [ContentProperty("Content")]
+    public class ContentControl : Control
+    {
+        public static readonly DependencyProperty ContentProperty =
+            DependencyProperty.Register("Content", typeof(object), typeof(ContentControl), new PropertyMetadata(OnContentChanged));
+
+        public object Content { get { return GetValue(ContentProperty); } set { SetValue(ContentProperty, value); } }
+
+        private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ContentControl)d).AdoptChild(e.NewValue);
+        }
+
+        public override IEnumerable<FrameworkElement> LogicalChildren { get { yield return Content as FrameworkElement; } }
+    }
+
+    public class UserControl : ContentControl { }
+
+    public class ScrollViewer : ContentControl { }
+
+    public class TextBlock : FrameworkElement
+    {
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register("Text", typeof(string), typeof(TextBlock), null);
+        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
+        public string TextWrapping { get; set; }
+        public double FontSize { get; set; }
+        public FontFamily FontFamily { get; set; }
+        public Brush Foreground { get; set; }
+    }
+
+    public class TextBox : Control
+    {
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register("Text", typeof(string), typeof(TextBox), new PropertyMetadata(""));
+        public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
+        public string InputScope { get; set; }
+
+        /// <summary>The user types: the text, then Enter if asked.</summary>
+        public void Type(string text, bool pressEnter)
+        {
+            Text = text;
+            if (pressEnter) RaiseKeyDown(Key.Enter);
+        }
+    }
+
+    public class ButtonBase : ContentControl
+    {
+        public static readonly DependencyProperty CommandProperty =
+            DependencyProperty.Register("Command", typeof(ICommand), typeof(ButtonBase), null);
+        public static readonly DependencyProperty CommandParameterProperty =
+            DependencyProperty.Register("CommandParameter", typeof(object), typeof(ButtonBase), null);
+
+        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
+        public object CommandParameter { get { return GetValue(CommandParameterProperty); } set { SetValue(CommandParameterProperty, value); } }
+
+        public event RoutedEventHandler Click;
+
+        public override void RaiseTap()
+        {
+            base.RaiseTap();
+            if (!IsEnabled) return;
+            if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this });
+            if (Command != null && Command.CanExecute(CommandParameter)) Command.Execute(CommandParameter);
+        }
+    }
+
+    public class Button : ButtonBase { }
+
+    public class HyperlinkButton : ButtonBase
+    {
+        public Uri NavigateUri { get; set; }
+    }
+
+    public class Image : FrameworkElement
+    {
+        public static readonly DependencyProperty SourceProperty =
+            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), null);
+        public ImageSource Source { get { return (ImageSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
+        public Stretch Stretch { get; set; }
+        public event EventHandler<RoutedEventArgs> ImageOpened;
+        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
+    }
+
+    public class ExceptionRoutedEventArgs : RoutedEventArgs
+    {
+        public Exception ErrorException { get; set; }
+    }
+
+    public class ProgressBar : Control
+    {
+        public bool IsIndeterminate { get; set; }
+        public double LargeChange { get; set; }
+        public double Value { get; set; }
+    }
+
+    /// <summary>Moves to Playing through the dispatcher when given a source, and raises its events.</summary>
+    public class MediaElement : FrameworkElement
+    {
+        public static readonly DependencyProperty SourceProperty =
+            DependencyProperty.Register("Source", typeof(Uri), typeof(MediaElement), new PropertyMetadata(OnSourceChanged));
+
+        public MediaElement() { AutoPlay = true; }
+
+        public Uri Source { get { return (Uri)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
+        public bool AutoPlay { get; set; }
+        public Stretch Stretch { get; set; }
+        public MediaElementState CurrentState { get; private set; }
+        public TimeSpan Position { get; set; }
+
+        public event RoutedEventHandler CurrentStateChanged;
+        public event RoutedEventHandler MediaOpened;
+        public event RoutedEventHandler MediaEnded;
+
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var media = (MediaElement)d;
+            if (e.NewValue == null) { media.ChangeState(MediaElementState.Closed); return; }
+            media.ChangeState(MediaElementState.Opening);
+            media.Dispatcher.BeginInvoke(() =>
+            {
+                if (media.Source != e.NewValue) return;
+                if (media.MediaOpened != null) media.MediaOpened(media, new RoutedEventArgs());
+                if (media.AutoPlay) media.Play();
+            });
+        }
+
+        private void ChangeState(MediaElementState state)
+        {
+            if (CurrentState == state) return;
+            CurrentState = state;
+            WindowsPhone.StandIn.PhoneLog.Print("media " + (Name ?? "element") + " " + state + (Source == null ? "" : " " + Source.OriginalString));
+            if (CurrentStateChanged != null) CurrentStateChanged(this, new RoutedEventArgs());
+        }
+
+        public void Play() { if (Source != null) ChangeState(MediaElementState.Playing); }
+        public void Pause() { if (CurrentState == MediaElementState.Playing) ChangeState(MediaElementState.Paused); }
+        public void Stop() { if (Source != null) ChangeState(MediaElementState.Stopped); }
+
+        /// <summary>The media plays to its end.</summary>
+        public void End()
+        {
+            ChangeState(MediaElementState.Stopped);
+            if (MediaEnded != null) MediaEnded(this, new RoutedEventArgs());
+        }
+    }
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public IList AddedItems { get; private set; }
+        public IList RemovedItems { get; private set; }
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+
+    /// <summary>
+    /// Builds a container for each item: ItemsSource through ItemTemplate (its DataContext the
+    /// item), or the items themselves when they are elements.
+    /// </summary>
+    [ContentProperty("Items")]
+    public class ItemsControl : Control
+    {
+        public static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ItemsControl), new PropertyMetadata(OnItemsSourceChanged));
+
+        private readonly List<FrameworkElement> _containers = new List<FrameworkElement>();
+
+        public ItemsControl()
+        {
+            Items = new ObservableCollection<object>();
+            ((ObservableCollection<object>)Items).CollectionChanged += (s, e) => { if (ItemsSource == null) Rebuild(); };
+        }
+
+        public IList Items { get; private set; }
+        public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
+        public DataTemplate ItemTemplate { get; set; }
+
+        /// <summary>The items that show: ItemsSource's when set, else Items.</summary>
+        public IList<object> ShownItems { get { return (ItemsSource ?? Items).Cast<object>().ToList(); } }
+
+        public IList<FrameworkElement> Containers { get { return _containers; } }
+
+        public override IEnumerable<FrameworkElement> LogicalChildren { get { return _containers.ToList(); } }
+
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (ItemsControl)d;
+            var oldNotify = e.OldValue as INotifyCollectionChanged;
+            if (oldNotify != null) oldNotify.CollectionChanged -= control.OnSourceCollectionChanged;
+            var newNotify = e.NewValue as INotifyCollectionChanged;
+            if (newNotify != null) newNotify.CollectionChanged += control.OnSourceCollectionChanged;
+            control.Rebuild();
+        }
+
+        private void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) { Rebuild(); }
+
+        protected virtual void Rebuild()
+        {
+            foreach (var old in _containers) old.Parent = null;
+            _containers.Clear();
+            foreach (var item in ShownItems)
+            {
+                var element = item as FrameworkElement;
+                if (element == null || ItemsSource != null && ItemTemplate != null)
+                {
+                    element = ItemTemplate == null ? null : ItemTemplate.LoadContent() as FrameworkElement;
+                    if (element == null) element = new ContentControl { Content = Convert.ToString(item) };
+                    element.DataContext = item;
+                }
+                _containers.Add(element);
+                AdoptChild(element);
+            }
+            OnItemsChanged();
+        }
+
+        protected virtual void OnItemsChanged() { }
+    }
+
+    public class ListBoxItem : ContentControl { }
+
+    public class Selector : ItemsControl
+    {
+        public static readonly DependencyProperty SelectedIndexProperty =
+            DependencyProperty.Register("SelectedIndex", typeof(int), typeof(Selector), new PropertyMetadata(-1, OnSelectedIndexChanged));
+        public static readonly DependencyProperty SelectedItemProperty =
+            DependencyProperty.Register("SelectedItem", typeof(object), typeof(Selector), new PropertyMetadata(OnSelectedItemChanged));
+
+        public int SelectedIndex { get { return (int)GetValue(SelectedIndexProperty); } set { SetValue(SelectedIndexProperty, value); } }
+        public object SelectedItem { get { return GetValue(SelectedItemProperty); } set { SetValue(SelectedItemProperty, value); } }
+
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        private bool _syncing;
+
+        private static void OnSelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var selector = (Selector)d;
+            if (selector._syncing) return;
+            var items = selector.ShownItems;
+            int index = (int)e.NewValue;
+            selector.Select(index >= 0 && index < items.Count ? items[index] : null, index);
+        }
+
+        private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var selector = (Selector)d;
+            if (selector._syncing) return;
+            selector.Select(e.NewValue, selector.ShownItems.IndexOf(e.NewValue), e.OldValue);
+        }
+
+        private void Select(object item, int index, object old = null)
+        {
+            old = old ?? GetValue(SelectedItemProperty);
+            _syncing = true;
+            try
+            {
+                SetValueCore(SelectedItemProperty, item);
+                SetValue(SelectedIndexProperty, item == null ? -1 : index);
+            }
+            finally { _syncing = false; }
+            if (Equals(old, item)) return;
+            if (SelectionChanged != null)
+                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, item == null ? new object[0] : new[] { item }));
+        }
+
+        protected override void OnItemsChanged()
+        {
+            var items = ShownItems;
+            if (SelectedItem != null && !items.Contains(SelectedItem)) Select(null, -1);
+        }
+    }
+
+    public class ListBox : Selector { }
+}

@@ -1,0 +1,461 @@
+// Stand-in for the phone: Microsoft.Phone's frame, pages, panorama, pivot, web browser, shell,
+// launchers and network information, as the apps use them. Each launcher prints one line.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Navigation;
+using Microsoft.Phone.Shell;
+using WindowsPhone.StandIn;
+
+namespace Microsoft.Phone
+{
+    /// <summary>The phone's own resources: the dark theme, fonts and text styles.</summary>
+    public static class Theme
+    {
+        public static Dictionary<object, object> Resources()
+        {
+            return new Dictionary<object, object>
+            {
+                { "PhoneLightThemeVisibility", Visibility.Collapsed },
+                { "PhoneDarkThemeVisibility", Visibility.Visible },
+                { "PhoneFontFamilyNormal", new FontFamily("Segoe WP") },
+                { "PhoneFontFamilySemiBold", new FontFamily("Segoe WP Semibold") },
+                { "PhoneFontFamilySemiLight", new FontFamily("Segoe WP SemiLight") },
+                { "PhoneFontSizeSmall", 18.667 },
+                { "PhoneFontSizeNormal", 20.0 },
+                { "PhoneFontSizeMedium", 22.667 },
+                { "PhoneFontSizeLarge", 32.0 },
+                { "PhoneForegroundBrush", new SolidColorBrush("#FFFFFFFF") },
+                { "PhoneBackgroundBrush", new SolidColorBrush("#FF000000") },
+                { "PhoneAccentBrush", new SolidColorBrush("#FF1BA1E2") },
+                { "PhoneSubtleBrush", new SolidColorBrush("#99FFFFFF") },
+                { "PhoneTextNormalStyle", new Style() },
+                { "PhoneTextSubtleStyle", new Style() },
+                { "PhoneTextTitle1Style", new Style() },
+                { "PhoneTextTitle2Style", new Style() },
+                { "PhoneTextTitle3Style", new Style() },
+                { "PhoneTextLargeStyle", new Style() },
+                { "PhoneTextExtraLargeStyle", new Style() },
+                { "PhoneTextSmallStyle", new Style() },
+            };
+        }
+    }
+}
+
+namespace Microsoft.Phone.Controls
+{
+    public enum SupportedPageOrientation { Portrait, Landscape, PortraitOrLandscape }
+    public enum PageOrientation { None, Portrait, Landscape, PortraitUp, PortraitDown, LandscapeLeft, LandscapeRight }
+
+    public class PhoneApplicationPage : UserControl
+    {
+        public PhoneApplicationPage()
+        {
+            State = new Dictionary<string, object>();
+            NavigationContext = new NavigationContext(new Dictionary<string, string>());
+        }
+
+        public NavigationContext NavigationContext { get; internal set; }
+        public IDictionary<string, object> State { get; private set; }
+        public IApplicationBar ApplicationBar { get; set; }
+        public SupportedPageOrientation SupportedOrientations { get; set; }
+        public PageOrientation Orientation { get; set; }
+        /// <summary>The path it was navigated to.</summary>
+        public string Path { get; internal set; }
+
+        public event EventHandler<CancelEventArgs> BackKeyPress;
+
+        protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
+        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
+        protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e) { }
+
+        protected virtual void OnBackKeyPress(CancelEventArgs e)
+        {
+            if (BackKeyPress != null) BackKeyPress(this, e);
+        }
+
+        internal void NavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
+        internal void NavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
+        internal void NavigatingFrom(NavigatingCancelEventArgs e) { OnNavigatingFrom(e); }
+        internal void BackKey(CancelEventArgs e) { OnBackKeyPress(e); }
+    }
+
+    /// <summary>
+    /// Navigates by XAML path: finds the page's XAML in the app assembly, creates its x:Class,
+    /// gives it the query string, calls the page overrides, raises the events, then Loaded.
+    /// Keeps a back stack of page instances.
+    /// </summary>
+    public class PhoneApplicationFrame : ContentControl
+    {
+        private readonly Stack<PhoneApplicationPage> _backStack = new Stack<PhoneApplicationPage>();
+
+        public event NavigatedEventHandler Navigated;
+        public event NavigatingCancelEventHandler Navigating;
+        public event NavigationFailedEventHandler NavigationFailed;
+
+        public bool CanGoBack { get { return _backStack.Count > 0; } }
+        public IEnumerable<PhoneApplicationPage> BackStack { get { return _backStack; } }
+
+        /// <summary>The navigation happens on the UI thread after the caller's work, as on the phone.</summary>
+        public bool Navigate(Uri source)
+        {
+            Dispatcher.BeginInvoke(() => NavigateNow(source));
+            return true;
+        }
+
+        private void NavigateNow(Uri source)
+        {
+            var text = source.OriginalString;
+            var path = text.Split('?')[0];
+            var query = text.Contains("?") ? text.Substring(text.IndexOf('?') + 1) : "";
+            PhoneApplicationPage page;
+            try
+            {
+                var assembly = Application.Current.GetType().Assembly;
+                var xaml = XamlReader.ReadEmbedded(assembly, path.TrimStart('/'));
+                var className = System.Xml.Linq.XDocument.Parse(xaml).Root.Attribute(XamlReader.X + "Class").Value;
+                page = (PhoneApplicationPage)Activator.CreateInstance(assembly.GetType(className, true));
+            }
+            catch (Exception ex)
+            {
+                if (ex is TargetInvocationException && ex.InnerException != null && !(ex.InnerException is FileNotFoundException)) throw ex.InnerException;
+                var failed = new NavigationFailedEventArgs(source, ex);
+                PhoneLog.Print("navigation failed " + text);
+                if (NavigationFailed != null) NavigationFailed(this, failed);
+                if (!failed.Handled) throw new InvalidOperationException("Navigation to " + text + " failed.", ex);
+                return;
+            }
+            page.Path = path;
+            page.NavigationContext = new NavigationContext(ParseQuery(query));
+            var current = Content as PhoneApplicationPage;
+            if (!LeaveCurrent(source, NavigationMode.New)) return;
+            if (current != null) _backStack.Push(current);
+            Enter(page, source, NavigationMode.New);
+        }
+
+        private bool LeaveCurrent(Uri target, NavigationMode mode)
+        {
+            var navigating = new NavigatingCancelEventArgs(target, mode);
+            if (Navigating != null) Navigating(this, navigating);
+            var current = Content as PhoneApplicationPage;
+            if (current != null) current.NavigatingFrom(navigating);
+            if (navigating.Cancel) return false;
+            if (current != null) current.NavigatedFrom(new NavigationEventArgs(null, target, mode));
+            return true;
+        }
+
+        private void Enter(PhoneApplicationPage page, Uri source, NavigationMode mode)
+        {
+            Content = page;
+            PhoneLog.Print("navigated to " + source.OriginalString);
+            var args = new NavigationEventArgs(page, source, mode);
+            if (Navigated != null) Navigated(this, args);
+            page.NavigatedTo(args);
+            Dispatcher.BeginInvoke(() => { if (Content == page) page.RaiseLoaded(); });
+        }
+
+        public void GoBack()
+        {
+            if (!CanGoBack) throw new InvalidOperationException("There is no page to go back to.");
+            var previous = _backStack.Peek();
+            var uri = new Uri(previous.Path, UriKind.Relative);
+            if (!LeaveCurrent(uri, NavigationMode.Back)) return;
+            _backStack.Pop();
+            Enter(previous, uri, NavigationMode.Back);
+        }
+
+        /// <summary>
+        /// The hardware Back key: the page may cancel it; otherwise the frame goes back. Returns
+        /// false when there is nothing to go back to, and the phone closes the app.
+        /// </summary>
+        public bool PressBack()
+        {
+            var page = Content as PhoneApplicationPage;
+            var args = new CancelEventArgs();
+            if (page != null) page.BackKey(args);
+            if (args.Cancel) return true;
+            if (!CanGoBack) return false;
+            GoBack();
+            return true;
+        }
+
+        public static Dictionary<string, string> ParseQuery(string query)
+        {
+            var result = new Dictionary<string, string>();
+            foreach (var pair in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = pair.Split(new[] { '=' }, 2);
+                result[Uri.UnescapeDataString(parts[0])] = parts.Length > 1 ? Uri.UnescapeDataString(parts[1]) : "";
+            }
+            return result;
+        }
+    }
+
+    public class Panorama : ItemsControl
+    {
+        public object Title { get; set; }
+        public int SelectedIndex { get; set; }
+        public object DefaultItem { get; set; }
+    }
+
+    public class PanoramaItem : ContentControl
+    {
+        public object Header { get; set; }
+    }
+
+    public class Pivot : Selector
+    {
+        public object Title { get; set; }
+        public ItemContainerGenerator ItemContainerGenerator { get { return new ItemContainerGenerator(this); } }
+    }
+
+    public class PivotItem : ContentControl
+    {
+        public object Header { get; set; }
+    }
+
+    public class ItemContainerGenerator
+    {
+        private readonly ItemsControl _owner;
+        internal ItemContainerGenerator(ItemsControl owner) { _owner = owner; }
+
+        public DependencyObject ContainerFromIndex(int index)
+        {
+            return index >= 0 && index < _owner.Containers.Count ? _owner.Containers[index] : null;
+        }
+    }
+
+    public class NavigatingEventArgs : EventArgs
+    {
+        public NavigatingEventArgs(Uri uri) { Uri = uri; }
+        public Uri Uri { get; private set; }
+        public bool Cancel { get; set; }
+    }
+
+    /// <summary>Loads nothing; following a link raises Navigating, then Navigated with the new Source.</summary>
+    public class WebBrowser : Control
+    {
+        public static readonly DependencyProperty SourceProperty =
+            DependencyProperty.Register("Source", typeof(Uri), typeof(WebBrowser), new PropertyMetadata(OnSourceChanged));
+
+        private bool _navigating;
+
+        public Uri Source { get { return (Uri)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
+        public bool IsScriptEnabled { get; set; }
+
+        public event EventHandler<NavigatingEventArgs> Navigating;
+        public event EventHandler<NavigationEventArgs> Navigated;
+
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var browser = (WebBrowser)d;
+            if (!browser._navigating && e.NewValue != null) browser.Navigate((Uri)e.NewValue);
+        }
+
+        public void Navigate(Uri uri)
+        {
+            var navigating = new NavigatingEventArgs(uri);
+            if (Navigating != null) Navigating(this, navigating);
+            if (navigating.Cancel) return;
+            Dispatcher.BeginInvoke(() =>
+            {
+                _navigating = true;
+                try { SetValue(SourceProperty, uri); }
+                finally { _navigating = false; }
+                PhoneLog.Print("web browser " + (Name ?? "") + " shows " + uri.OriginalString);
+                if (Navigated != null) Navigated(this, new NavigationEventArgs(null, uri, NavigationMode.New));
+            });
+        }
+    }
+
+    public enum TurnstileTransitionMode { BackwardIn, BackwardOut, ForwardIn, ForwardOut }
+
+    public class TransitionElement { }
+
+    public class TurnstileTransition : TransitionElement
+    {
+        public TurnstileTransitionMode Mode { get; set; }
+    }
+
+    public class NavigationInTransition
+    {
+        public TransitionElement Backward { get; set; }
+        public TransitionElement Forward { get; set; }
+    }
+
+    public class NavigationOutTransition
+    {
+        public TransitionElement Backward { get; set; }
+        public TransitionElement Forward { get; set; }
+    }
+
+    public static class TransitionService
+    {
+        public static readonly DependencyProperty NavigationInTransitionProperty =
+            DependencyProperty.RegisterAttached("NavigationInTransition", typeof(NavigationInTransition), typeof(TransitionService), null);
+        public static readonly DependencyProperty NavigationOutTransitionProperty =
+            DependencyProperty.RegisterAttached("NavigationOutTransition", typeof(NavigationOutTransition), typeof(TransitionService), null);
+
+        public static void SetNavigationInTransition(UIElement element, NavigationInTransition value) { element.SetValue(NavigationInTransitionProperty, value); }
+        public static void SetNavigationOutTransition(UIElement element, NavigationOutTransition value) { element.SetValue(NavigationOutTransitionProperty, value); }
+    }
+
+    /// <summary>The toolkit's gesture listener: a tap on its element raises its Tap.</summary>
+    public class GestureListener
+    {
+        public event EventHandler<System.Windows.Input.GestureEventArgs> Tap;
+
+        internal void Attach(UIElement element)
+        {
+            element.Tap += (s, e) => { if (Tap != null) Tap(element, e); };
+        }
+    }
+
+    public static class GestureService
+    {
+        public static readonly DependencyProperty GestureListenerProperty =
+            DependencyProperty.RegisterAttached("GestureListener", typeof(GestureListener), typeof(GestureService), null);
+
+        public static GestureListener GetGestureListener(DependencyObject obj)
+        {
+            var listener = (GestureListener)obj.GetValue(GestureListenerProperty);
+            if (listener == null)
+            {
+                listener = new GestureListener();
+                obj.SetValue(GestureListenerProperty, listener);
+                if (obj is UIElement) listener.Attach((UIElement)obj);
+            }
+            return listener;
+        }
+    }
+}
+
+namespace Microsoft.Phone.Shell
+{
+    public class LaunchingEventArgs : EventArgs { }
+    public class ActivatedEventArgs : EventArgs
+    {
+        public bool IsApplicationInstancePreserved { get; set; }
+    }
+    public class DeactivatedEventArgs : EventArgs { }
+    public class ClosingEventArgs : EventArgs { }
+
+    /// <summary>The app's lifetime events and its State, which outlives deactivation.</summary>
+    public class PhoneApplicationService
+    {
+        public PhoneApplicationService()
+        {
+            Current = this;
+            State = new Dictionary<string, object>();
+        }
+
+        public static PhoneApplicationService Current { get; private set; }
+        public IDictionary<string, object> State { get; private set; }
+
+        public event EventHandler<LaunchingEventArgs> Launching;
+        public event EventHandler<ActivatedEventArgs> Activated;
+        public event EventHandler<DeactivatedEventArgs> Deactivated;
+        public event EventHandler<ClosingEventArgs> Closing;
+
+        public void RaiseLaunching() { if (Launching != null) Launching(this, new LaunchingEventArgs()); }
+        public void RaiseActivated(bool preserved) { if (Activated != null) Activated(this, new ActivatedEventArgs { IsApplicationInstancePreserved = preserved }); }
+        public void RaiseDeactivated() { if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs()); }
+        public void RaiseClosing() { if (Closing != null) Closing(this, new ClosingEventArgs()); }
+    }
+
+    public interface IApplicationBar
+    {
+        bool IsVisible { get; set; }
+        bool IsMenuEnabled { get; set; }
+        IList Buttons { get; }
+        IList MenuItems { get; }
+    }
+
+    [ContentProperty("Buttons")]
+    public class ApplicationBar : IApplicationBar
+    {
+        public ApplicationBar() { IsVisible = true; Buttons = new List<object>(); MenuItems = new List<object>(); }
+        public bool IsVisible { get; set; }
+        public bool IsMenuEnabled { get; set; }
+        public double Opacity { get; set; }
+        public IList Buttons { get; private set; }
+        public IList MenuItems { get; private set; }
+    }
+
+    public class ApplicationBarMenuItem
+    {
+        public ApplicationBarMenuItem() { IsEnabled = true; }
+        public string Text { get; set; }
+        public bool IsEnabled { get; set; }
+        public event EventHandler Click;
+
+        /// <summary>The user taps it; a disabled one does nothing.</summary>
+        public void PerformClick()
+        {
+            if (IsEnabled && Click != null) Click(this, EventArgs.Empty);
+        }
+    }
+
+    public class ApplicationBarIconButton : ApplicationBarMenuItem
+    {
+        public Uri IconUri { get; set; }
+    }
+
+    public static class SystemTray
+    {
+        public static readonly DependencyProperty IsVisibleProperty =
+            DependencyProperty.RegisterAttached("IsVisible", typeof(bool), typeof(SystemTray), null);
+        public static void SetIsVisible(DependencyObject element, bool value) { element.SetValue(IsVisibleProperty, value); }
+        public static bool GetIsVisible(DependencyObject element) { return (bool)element.GetValue(IsVisibleProperty); }
+    }
+}
+
+namespace Microsoft.Phone.Tasks
+{
+    /// <summary>Opens the phone's browser: prints the address and keeps it.</summary>
+    public class WebBrowserTask
+    {
+        public static readonly List<string> Opened = new List<string>();
+        public string URL { get; set; }
+
+        public void Show()
+        {
+            lock (Opened) Opened.Add(URL);
+            PhoneLog.Print("launcher web browser " + URL);
+        }
+    }
+
+    /// <summary>Opens the e-mail composer: prints what it holds and keeps it.</summary>
+    public class EmailComposeTask
+    {
+        public static readonly List<EmailComposeTask> Opened = new List<EmailComposeTask>();
+        public string To { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+
+        public void Show()
+        {
+            lock (Opened) Opened.Add(this);
+            PhoneLog.Print("launcher e-mail to=" + To + " subject=" + Subject + " body=" + Body);
+        }
+    }
+}
+
+namespace Microsoft.Phone.Net.NetworkInformation
+{
+    public enum NetworkInterfaceType { None, Ethernet, Wireless80211, MobileBroadbandGsm, MobileBroadbandCdma }
+
+    public static class NetworkInterface
+    {
+        /// <summary>The phone's connection; the host sets it (Wi-Fi unless said).</summary>
+        public static NetworkInterfaceType NetworkInterfaceType { get; set; } = NetworkInterfaceType.Wireless80211;
+    }
+}

@@ -264,6 +264,7 @@ namespace PhoneHost
                 var item = player.Playlist == null ? null : player.Playlist.FirstOrDefault();
                 return "player " + player.PlayState + " " + (item == null ? "" : item.Title + " " + item.MediaSource) + hidden;
             }
+            if (element is Panorama) return ((Panorama)element).Items.Count + " panorama items" + hidden;
             if (element is ItemsControl)
             {
                 var items = (ItemsControl)element;

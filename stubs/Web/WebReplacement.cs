@@ -111,6 +111,12 @@ namespace Web.StandIn
                 if (id == "YOUR_FEED_PIPE_ID" && query.ContainsKey("feedurl")) return Section(query["feedurl"]);
                 return null;
             }
+            if (url.Host == "api.microsofttranslator.com" && url.AbsolutePath == "/V2/Http.svc/Speak")
+            {
+                type = "audio/wav";
+                string text;
+                return query.TryGetValue("text", out text) ? Speak(text) : null;
+            }
             var file = Path.Combine(_data, url.Host, url.AbsolutePath.TrimStart('/'));
             if (url.AbsolutePath.Length > 1 && File.Exists(file)) { type = TypeOf(file); return File.ReadAllBytes(file); }
             if (Regex.IsMatch(url.AbsolutePath, @"\.(jpe?g|png)$", RegexOptions.IgnoreCase) && DataMentions(url.OriginalString))
@@ -167,6 +173,27 @@ namespace Web.StandIn
             if (known && videoId.Length > 0)
                 items.Add(new JsonObject { ["content"] = "rtsp://v1.cache.youtube.example/" + videoId + "/video.3gp" });
             return new JsonObject { ["count"] = items.Count, ["value"] = new JsonObject { ["items"] = items } };
+        }
+
+        /// <summary>The text spoken by Debian's espeak-ng, as WAV.</summary>
+        private static byte[] Speak(string text)
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                var start = new ProcessStartInfo("espeak-ng") { UseShellExecute = false, RedirectStandardError = true };
+                start.ArgumentList.Add("-w");
+                start.ArgumentList.Add(file);
+                start.ArgumentList.Add(text);
+                using (var process = Process.Start(start))
+                {
+                    process.StandardError.ReadToEnd();
+                    process.WaitForExit();
+                    if (process.ExitCode != 0) throw new InvalidOperationException("espeak-ng failed");
+                }
+                return File.ReadAllBytes(file);
+            }
+            finally { File.Delete(file); }
         }
 
         private byte[] Section(string feedUrl)

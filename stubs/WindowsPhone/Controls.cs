@@ -101,6 +101,16 @@ namespace System.Windows.Controls
 
     public class UserControl : ContentControl { }
 
+}
+
+namespace System.Windows.Shapes
+{
+    public class Rectangle : FrameworkElement { }
+}
+
+namespace System.Windows.Controls
+{
+
     public class ScrollViewer : ContentControl { }
 
     public class TextBlock : FrameworkElement
@@ -253,11 +263,11 @@ namespace System.Windows.Controls
 
         public ItemsControl()
         {
-            Items = new ObservableCollection<object>();
-            ((ObservableCollection<object>)Items).CollectionChanged += (s, e) => { if (ItemsSource == null) Rebuild(); };
+            Items = new ItemCollection();
+            Items.CollectionChanged += (s, e) => { if (ItemsSource == null) Rebuild(); };
         }
 
-        public IList Items { get; private set; }
+        public ItemCollection Items { get; private set; }
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
         public DataTemplate ItemTemplate { get; set; }
 
@@ -302,7 +312,17 @@ namespace System.Windows.Controls
         protected virtual void OnItemsChanged() { }
     }
 
-    public class ListBoxItem : ContentControl { }
+    /// <summary>Selecting it selects it in the list that holds it.</summary>
+    public class ItemCollection : ObservableCollection<object> { }
+
+    public class ListBoxItem : ContentControl
+    {
+        public bool IsSelected
+        {
+            get { var list = Parent as Selector; return list != null && list.SelectedItem == this; }
+            set { var list = Parent as Selector; if (list != null) list.SelectedItem = value ? this : null; }
+        }
+    }
 
     public class Selector : ItemsControl
     {
@@ -356,5 +376,8 @@ namespace System.Windows.Controls
         }
     }
 
-    public class ListBox : Selector { }
+    public class ListBox : Selector
+    {
+        public void ScrollIntoView(object item) { }
+    }
 }

@@ -308,14 +308,20 @@ namespace Microsoft.Phone.Controls
         public static void SetNavigationOutTransition(UIElement element, NavigationOutTransition value) { element.SetValue(NavigationOutTransitionProperty, value); }
     }
 
+    /// <summary>The toolkit's gesture arguments.</summary>
+    public class GestureEventArgs : EventArgs
+    {
+        public bool Handled { get; set; }
+    }
+
     /// <summary>The toolkit's gesture listener: a tap on its element raises its Tap.</summary>
     public class GestureListener
     {
-        public event EventHandler<System.Windows.Input.GestureEventArgs> Tap;
+        public event EventHandler<GestureEventArgs> Tap;
 
         internal void Attach(UIElement element)
         {
-            element.Tap += (s, e) => { if (Tap != null) Tap(element, e); };
+            element.Tap += (s, e) => { if (Tap != null) Tap(element, new GestureEventArgs()); };
         }
     }
 
@@ -340,6 +346,8 @@ namespace Microsoft.Phone.Controls
 
 namespace Microsoft.Phone.Shell
 {
+    public enum IdleDetectionMode { Enabled, Disabled }
+
     public class LaunchingEventArgs : EventArgs { }
     public class ActivatedEventArgs : EventArgs
     {
@@ -359,6 +367,7 @@ namespace Microsoft.Phone.Shell
 
         public static PhoneApplicationService Current { get; private set; }
         public IDictionary<string, object> State { get; private set; }
+        public IdleDetectionMode UserIdleDetectionMode { get; set; }
 
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ActivatedEventArgs> Activated;
@@ -444,7 +453,7 @@ namespace Microsoft.Phone.Tasks
         public void Show()
         {
             lock (Opened) Opened.Add(this);
-            PhoneLog.Print("launcher e-mail to=" + To + " subject=" + Subject + " body=" + Body);
+            PhoneLog.Print("launcher e-mail to=" + To + " subject=" + Subject + " body=" + (Body ?? "").Replace("\r", "").Replace("\n", "\\n"));
         }
     }
 }

@@ -87,6 +87,7 @@ namespace System.Windows
 
     public class ResourceDictionary : Dictionary<object, object>
     {
+        public bool Contains(object key) { return ContainsKey(key); }
     }
 
     public class Setter

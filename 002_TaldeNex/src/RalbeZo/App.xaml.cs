@@ -7,7 +7,6 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using TaldeNex.RalbeZo.AppCore;
 using TaldeNex.RalbeZo.Framework;
-using TaldeNex.RalbeZo.Localization;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.Neurons.Framework.Navigation;
 using GalaSoft.MvvmLight.Messaging;

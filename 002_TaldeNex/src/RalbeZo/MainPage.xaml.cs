@@ -11,7 +11,6 @@ using Microsoft.Phone.Controls;
 using System.Windows.Controls;
 using Microsoft.Xna.Framework;
 using ResumeMusicPlayTest;
-using TaldeNex.RalbeZo.Framework.Behaviors;
 
 namespace TaldeNex.RalbeZo
 {

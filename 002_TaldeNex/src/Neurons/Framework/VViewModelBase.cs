@@ -71,7 +71,8 @@ namespace TaldeNex.Neurons.Framework
 		public VViewModelBase()
 			: base()
 		{
-
+			// Injected first: restoring tombstoned Data below runs OnDataSet, which uses them.
+			IoC.BuildUp(this);
             MessengerInstance = IoC.Get<IMessenger>();
 			DataService = IoC.Get<IDataService>();
 

@@ -4,7 +4,6 @@ using System.Reflection;
 using GalaSoft.MvvmLight.Messaging;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.RalbeZo.Framework;
-using TaldeNex.RalbeZo.Pages.Common;
 using TaldeNex.RalbeZo.Services;
 
 namespace TaldeNex.RalbeZo.AppCore
@@ -38,6 +37,9 @@ namespace TaldeNex.RalbeZo.AppCore
             foreach (var t in AllAssemblies.SelectMany(a => a.GetTypes()).Where(t => t.GetInterfaces().Contains(typeof(IAppService))))
             {
                 var instance = (IAppService)IoC.Get(t);
+                // The container keeps the started service alive: the messenger holds its
+                // recipients weakly.
+                IoC.Register(t, instance);
                 instance.StartService();
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Collections.Generic;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.RalbeZo.Pages.Article;

@@ -143,6 +143,13 @@ namespace TaldeNex.RalbeZo.Services
             RootModel = RssItemsToViewModelsTransformer.Transform(_RssRootItem);
         }
 
+        bool IDataService.HasCachedWebRequestResult { get { return HasCachedWebRequestResult; } }
+
+        RssRootItem IDataService.DeserializeStreamToBusinessObject(string rssWebRequestResult)
+        {
+            return DeserializeStreamToBusinessObject(rssWebRequestResult);
+        }
+
         public static RssRootItem DeserializeStreamToBusinessObject(string rssWebRequestResult)
         {
             return JsonConvert.DeserializeObject<RssRootItem>(rssWebRequestResult);
@@ -158,8 +165,9 @@ namespace TaldeNex.RalbeZo.Services
             if (RootModel != null)
                 action(RootModel);
             else
+                // Kept alive: the messenger holds closures weakly, and nothing else holds this one.
                 IoC.Get<IMessenger>().Register<RootModelChangedMessage>(this,
-                                                                        msg => action(msg.Content));
+                                                                        msg => action(msg.Content), true);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using GalaSoft.MvvmLight.Messaging;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.Neurons.Framework.Helpers;

@@ -4,16 +4,8 @@ using GalaSoft.MvvmLight.Messaging;
 
 namespace TaldeNex.Neurons.Framework.Helpers
 {
-    public static class ObjectHelper
+    public static partial class ObjectHelper
     {
-
-        /// <summary>
-        /// Returns null when obj is not a T.
-        /// </summary>
-        public static T As<T>(this object obj) where T : class
-        {
-            return obj as T;
-        }
 
         /// <summary>
         /// Runs the action only when self is a TModel.

@@ -1,6 +1,6 @@
 namespace TaldeNex.Neurons.Framework.Helpers
 {
-    public static class ObjectHelper
+    public static partial class ObjectHelper
     {
         public static T As<T>(this object obj)
         {

@@ -38,7 +38,7 @@ namespace TaldeNex.Neurons.Framework.Helpers {
         /// <summary>
         /// Returns an untyped object, and the caller must cast it to targetType.
         /// </summary>
-        public static object FromJsonString(string json, Type targetType) {
+        public static object FromJsonString(this string json, Type targetType) {
             try {
                 using (TextReader reader = new StringReader(json)) {
                     JsonSerializer srlz = new JsonSerializer();
@@ -55,7 +55,7 @@ namespace TaldeNex.Neurons.Framework.Helpers {
         /// <summary>
         /// There is no class constraint here, and null still signals failure.
         /// </summary>
-        public static string ToJsonString<T>(T instance) {
+        public static string ToJsonString<T>(this T instance) {
             try {
                 using (StringWriter textWriter = new StringWriter()) {
                     var serializer = new JsonSerializer();

@@ -1,6 +1,5 @@
 using System.Windows.Navigation;
 using GalaSoft.MvvmLight.Messaging;
-using TaldeNex.Neurons.Framework.Messaging;
 using TaldeNex.RalbeZo.Framework;
 
 namespace TaldeNex.Neurons.Framework.Navigation

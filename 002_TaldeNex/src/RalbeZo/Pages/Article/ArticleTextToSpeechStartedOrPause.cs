@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Messaging;
 using TaldeNex.Neurons.Framework.Helpers;
 using TaldeNex.RalbeZo.Framework;
 using TaldeNex.RalbeZo.ItemViewMoels;
-using TaldeNex.RalbeZo.Views;
 
 namespace TaldeNex.RalbeZo.Pages.Article
 {

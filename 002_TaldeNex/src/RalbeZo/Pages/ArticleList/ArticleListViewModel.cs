@@ -45,7 +45,7 @@ namespace TaldeNex.RalbeZo.Pages.ArticleList
         public override void OnDataSet()
         {
             base.OnDataSet();
-
+            _wasNavigateFrom = false;
 
             // Articles already fetched for this section are reused and no request is made.
             IsLoading = RealData.ArticleViewModels == null;

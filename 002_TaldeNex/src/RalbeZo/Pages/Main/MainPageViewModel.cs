@@ -12,7 +12,6 @@ using TaldeNex.RalbeZo.Framework;
 using System.Collections.Generic;
 using TaldeNex.RalbeZo.ItemViewMoels;
 using GalaSoft.MvvmLight.Messaging;
-using TaldeNex.Neurons.Framework.Messaging;
 using TaldeNex.RalbeZo.Framework.Helpers;
 using System.Linq;
 using TaldeNex.RalbeZo.Services;

@@ -50,6 +50,16 @@ namespace TaldeNex.RalbeZo.Pages.Photos
         }
 
            
+        private void Photo_Loaded(object sender, RoutedEventArgs e)
+        {
+            RealVM.ImageLoading.Execute(null);
+        }
+
+        private void Photo_ImageOpened(object sender, RoutedEventArgs e)
+        {
+            RealVM.ImageLoaded.Execute(null);
+        }
+
         private void AppBarPreviousClick(object sender, EventArgs e)
         {
             RealVM.PreviousAppBarButtonClick.Execute(null); 

@@ -11,7 +11,6 @@ using Ninject;
 using System.Windows;
 using TaldeNex.RalbeZo.ItemViewMoels;
 using System.Windows.Controls;
-using TaldeNex.RalbeZo.Messages;
 using GalaSoft.MvvmLight.Messaging;
 
 

@@ -18,6 +18,9 @@ using TaldeNex.RalbeZo.Services;
 using MediaState = Microsoft.SilverlightMediaFramework.Plugins.Primitives.MediaPluginState;
 using System.Windows.Controls;
 using TaldeNex.RalbeZo.ItemViewMoels;
+using TaldeNex.RalbeZo.Framework.VideoPlayer;
+using TaldeNex.Neurons.Framework.Helpers;
+using System.Text.RegularExpressions;
 
 namespace TaldeNex.RalbeZo.Pages.Video
 {
@@ -119,9 +122,35 @@ namespace TaldeNex.RalbeZo.Pages.Video
             SetPoster();
         }
 
+        private const string YouTubeLowResGetter = "http://pipes.yahoo.com/pipes/pipe.run?_id=YOUR_VIDEO_PIPE_ID&_render=json&videoid=";
+
+        /// <summary>
+        /// Looks the video's stream up by its YouTube id; the answer holds an rtsp address ending
+        /// in 3gp, with its slashes escaped.
+        /// </summary>
         private void PlayVideoFromRawDataAndWriteToZuneHub()
         {
+            var youTubeId = Regex.Match(Video.YouTubeUrl.OriginalString, @"[?&]v=([^&#]+)").Groups[1].Value;
+            WebRequestMaker.Start2(YouTubeLowResGetter + youTubeId, (stream, error, state) =>
+            {
+                if (stream == null)
+                {
+                    OnYouTubeFailure(error);
+                    return;
+                }
+                var match = Regex.Match(stream.ReadToEnd().Replace("\\/", "/"), @"rtsp://.*?3gp", RegexOptions.Singleline);
+                Uri youTubeUri;
+                if (!Uri.TryCreate(match.Value, UriKind.Absolute, out youTubeUri))
+                {
+                    OnYouTubeFailure(new InvalidOperationException("No stream for " + youTubeId));
+                    return;
+                }
+                BeginInvokeOnUIThread(() => PlayerSourceUri = youTubeUri);
+            }, null);
         }
+
+        [Inject]
+        public IWebRequestMaker WebRequestMaker { get; set; }
 
         private void OnYouTubeFailure(Exception error)
         {
@@ -249,6 +278,7 @@ namespace TaldeNex.RalbeZo.Pages.Video
             {
                 _isMediaBarVisible = value;
                 RaisePropertyChanged(() => IsMediaBarVisible);
+                MessengerInstance.Send(new MediaBarVisiblityChangedMessage(value));
             }
         }
 

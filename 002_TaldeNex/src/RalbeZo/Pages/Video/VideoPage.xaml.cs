@@ -90,6 +90,41 @@ namespace TaldeNex.RalbeZo.Pages.Video
             PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;
         }
 
+        private VideoAndRadioViewModel VM
+        {
+            get { return ObjectHelper.As<VideoAndRadioViewModel>(ViewModel); }
+        }
+
+        private void SmfPlayer_PlayStateChanged(object sender, CustomEventArgs<Microsoft.SilverlightMediaFramework.Plugins.Primitives.MediaPluginState> e)
+        {
+            VM.PlayStateChangedCommand.Execute(e);
+        }
+
+        private void SmfPlayer_MediaEnded(object sender, EventArgs e)
+        {
+            VM.MediaEnded.Execute(null);
+        }
+
+        private void Poster_Tap(object sender, System.Windows.Input.GestureEventArgs e)
+        {
+            VM.ChangePoster.Execute(null);
+        }
+
+        private void AppBarShareViaEmail(object sender, EventArgs e)
+        {
+            VM.ShareViaEmail.Execute(null);
+        }
+
+        private void AppBarShareOnTwitter(object sender, EventArgs e)
+        {
+            VM.ShareOnTwitter.Execute(null);
+        }
+
+        private void AppBarShareOnFacebook(object sender, EventArgs e)
+        {
+            VM.ShareOnFacebook.Execute(null);
+        }
+
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);

@@ -21,6 +21,12 @@ namespace TaldeNex.RalbeZo.Pages.WebBrowser
             // Throws if the DataContext is not a WebBrowserViewModel, because As then returns
             // null.
             this.DataContext.As<WebBrowserViewModel>().CurrentSource = webBrowser.Source;
+            this.DataContext.As<WebBrowserViewModel>().LoadedPage.Execute(null);
+        }
+
+        void webBrowser_Navigating(object sender, Microsoft.Phone.Controls.NavigatingEventArgs e)
+        {
+            this.DataContext.As<WebBrowserViewModel>().LoadingPage.Execute(null);
         }
         
     }

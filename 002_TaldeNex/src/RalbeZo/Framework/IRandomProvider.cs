@@ -1,0 +1,7 @@
+namespace TaldeNex.RalbeZo.Framework
+{
+    public interface IRandomProvider
+    {
+        int GetNextRandom(int min, int max);
+    }
+}

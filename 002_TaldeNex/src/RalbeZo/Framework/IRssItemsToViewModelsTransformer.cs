@@ -1,0 +1,9 @@
+using TaldeNex.RalbeZo.ServerModel;
+
+namespace TaldeNex.RalbeZo.Framework
+{
+    public interface IRssItemsToViewModelsTransformer
+    {
+        RootModel Transform(RssRootItem root);
+    }
+}

@@ -1,0 +1,9 @@
+namespace TaldeNex.RalbeZo.Services
+{
+    public interface ISocialShareService
+    {
+        void ShareOnTwitter(IShareableOnSocialNetworks data);
+        void ShareOnFacebook(IShareableOnSocialNetworks data);
+        void ShareViaEmail(IShareableOnSocialNetworks data);
+    }
+}

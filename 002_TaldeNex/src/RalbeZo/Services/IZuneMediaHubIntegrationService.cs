@@ -1,0 +1,10 @@
+using System.Windows.Navigation;
+
+namespace TaldeNex.RalbeZo.Services
+{
+    public interface IZuneMediaHubIntegrationService
+    {
+        void PlayingItem(ZuneHistoryItem item);
+        ZuneHistoryItem LoadHistoryOrNowPlayingTileClick(NavigationContext navigationContext);
+    }
+}

@@ -27,14 +27,71 @@ namespace Web.StandIn
         {
             _data = dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data");
             _listener.Start();
+            WatchRequests();
             Task.Run(AcceptLoop);
+            WarmUp();
+        }
+
+        /// <summary>
+        /// One request through the proxy before the app's, so that .NET's HTTP stack is loaded and
+        /// the app's first request is on its way at once, as a phone's would be.
+        /// </summary>
+        private void WarmUp()
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://warm-up.invalid/");
+            request.Proxy = new WebProxy(Address);
+            try { request.GetResponse().Dispose(); }
+            catch (WebException) { }
+            lock (Requests) Requests.Clear();
         }
 
         /// <summary>The proxy address to hand to WebRequest.DefaultWebProxy.</summary>
         public Uri Address { get { return new Uri("http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/"); } }
 
-        /// <summary>True while a request is being answered.</summary>
-        public bool IsBusy { get { return Volatile.Read(ref _busy) > 0; } }
+        /// <summary>
+        /// True while a request of this process is on its way or being answered, and for half a
+        /// second after an answer, while the app's callback reads it.
+        /// </summary>
+        public bool IsBusy
+        {
+            get
+            {
+                return Volatile.Read(ref _busy) > 0 || Volatile.Read(ref _inFlight) > 0 ||
+                       Environment.TickCount64 - Interlocked.Read(ref _lastAnswer) < 500;
+            }
+        }
+
+        private static int _inFlight;
+        private static long _lastAnswer;
+        private static int _watching;
+
+        /// <summary>Counts the process's HTTP requests from their start to their response, through .NET's own diagnostics.</summary>
+        private static void WatchRequests()
+        {
+            if (Interlocked.Exchange(ref _watching, 1) == 1) return;
+            DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+            {
+                if (listener.Name != "HttpHandlerDiagnosticListener") return;
+                listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                {
+                    if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref _inFlight);
+                    else if (e.Key == "System.Net.Http.Response")
+                    {
+                        Interlocked.Exchange(ref _lastAnswer, Environment.TickCount64);
+                        Interlocked.Decrement(ref _inFlight);
+                    }
+                }));
+            }));
+        }
+
+        private class Observer<T> : IObserver<T>
+        {
+            private readonly Action<T> _next;
+            public Observer(Action<T> next) { _next = next; }
+            public void OnNext(T value) { _next(value); }
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
 
         /// <summary>Every URL asked for, in order.</summary>
         public readonly List<string> Requests = new List<string>();

@@ -152,26 +152,25 @@ namespace PhoneHost
             Dispatcher.Advance(TimeSpan.FromSeconds(seconds), TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
         }
 
+        /// <summary>The named element on the page, or null (printed: the user finds nothing to tap).</summary>
         public object Find(string name)
         {
             var found = Page == null ? null : Page.FindName(name);
-            if (found == null && Page != null && Page.ApplicationBar != null)
-                found = Page.ApplicationBar.Buttons.OfType<ApplicationBarMenuItem>().FirstOrDefault(b => b.Text == name);
-            if (found == null) throw new ArgumentException("Nothing named " + name + " on this page.");
+            if (found == null && IsRunning) Print("nothing named " + name + " on this page");
             return found;
         }
 
         /// <summary>Taps a named element; on a list, its item at the index.</summary>
         public void Tap(string name, int? index = null)
         {
+            var element = Find(name);
+            if (element == null) return;
             Guard(() =>
             {
-                var element = Find(name);
                 var selector = element as Selector;
                 var items = element as ItemsControl;
                 if (index.HasValue && selector != null) selector.SelectedIndex = index.Value;
                 else if (index.HasValue && items != null) items.Containers[index.Value].RaiseTap();
-                else if (element is ApplicationBarMenuItem) ((ApplicationBarMenuItem)element).PerformClick();
                 else ((UIElement)element).RaiseTap();
             });
             Settle();
@@ -179,13 +178,18 @@ namespace PhoneHost
 
         public void Type(string name, string text, bool pressEnter)
         {
-            Guard(() => ((TextBox)Find(name)).Type(text, pressEnter));
+            var box = Find(name) as TextBox;
+            if (box == null) return;
+            Guard(() => box.Type(text, pressEnter));
             Settle();
         }
 
         public void AppBar(int index)
         {
-            Guard(() => ((ApplicationBarMenuItem)Page.ApplicationBar.Buttons[index]).PerformClick());
+            var bar = Page == null ? null : Page.ApplicationBar;
+            var items = bar == null ? new List<object>() : bar.Buttons.Cast<object>().Concat(bar.MenuItems.Cast<object>()).ToList();
+            if (index < 0 || index >= items.Count || !bar.IsVisible) { Print("no app bar button " + index); return; }
+            Guard(() => ((ApplicationBarMenuItem)items[index]).PerformClick());
             Settle();
         }
 
@@ -205,7 +209,9 @@ namespace PhoneHost
 
         public void Browse(string name, string url)
         {
-            Guard(() => ((WebBrowser)Find(name)).Navigate(new Uri(url)));
+            var browser = Find(name) as WebBrowser;
+            if (browser == null) return;
+            Guard(() => browser.Navigate(new Uri(url)));
             Settle();
         }
 
@@ -243,7 +249,7 @@ namespace PhoneHost
             if (page.ApplicationBar != null && page.ApplicationBar.IsVisible)
             {
                 int i = 0;
-                foreach (ApplicationBarMenuItem button in page.ApplicationBar.Buttons)
+                foreach (ApplicationBarMenuItem button in page.ApplicationBar.Buttons.Cast<object>().Concat(page.ApplicationBar.MenuItems.Cast<object>()))
                     Print("  appbar " + i++ + ": " + button.Text + (button.IsEnabled ? "" : " (disabled)"));
             }
         }
@@ -279,7 +285,8 @@ namespace PhoneHost
         private static string Source(System.Windows.Media.ImageSource source)
         {
             var bitmap = source as BitmapImage;
-            return bitmap == null || bitmap.UriSource == null ? "(none)" : bitmap.UriSource.OriginalString;
+            if (bitmap != null && bitmap.UriSource != null) return bitmap.UriSource.OriginalString;
+            return bitmap != null && bitmap.ByteCount > 0 ? "(downloaded, " + bitmap.ByteCount + " bytes)" : "(none)";
         }
 
         /// <summary>The texts and image sources an element holds, joined.</summary>
@@ -295,8 +302,11 @@ namespace PhoneHost
             return string.Join(" | ", parts);
         }
 
+        /// <summary>The phone ends a running app when it is put away.</summary>
         public void Dispose()
         {
+            if (IsRunning && App != null) App.RaiseExit();
+            IsRunning = false;
             PhoneLog.Printed -= OnPrinted;
             if (_ownsWeb) Web.Dispose();
         }

@@ -32,7 +32,8 @@ namespace System.Windows.Data
     {
         private readonly DependencyObject _target;
         private readonly DependencyProperty _property;
-        private readonly List<INotifyPropertyChanged> _watched = new List<INotifyPropertyChanged>();
+        /// <summary>Each object on the path, with the property of it that the path reads.</summary>
+        private readonly List<KeyValuePair<INotifyPropertyChanged, string>> _watched = new List<KeyValuePair<INotifyPropertyChanged, string>>();
         private object _leafOwner;
         private PropertyInfo _leafProperty;
         private bool _updating;
@@ -70,11 +71,13 @@ namespace System.Windows.Data
             {
                 if (value == null) break;
                 var notify = value as INotifyPropertyChanged;
-                if (notify != null) { notify.PropertyChanged += OnSourceChanged; _watched.Add(notify); }
+                if (notify != null) { notify.PropertyChanged += OnSourceChanged; _watched.Add(new KeyValuePair<INotifyPropertyChanged, string>(notify, part)); }
                 var property = value.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.Instance);
                 if (property == null) { value = null; break; }
                 _leafOwner = value; _leafProperty = property;
-                value = property.GetValue(value, null);
+                // A getter that throws gives no value, as a failed binding does on the phone.
+                try { value = property.GetValue(value, null); }
+                catch (TargetInvocationException) { value = null; break; }
             }
             if (ParentBinding.Converter != null)
                 value = ParentBinding.Converter.Convert(value, _property.PropertyType, ParentBinding.ConverterParameter, System.Globalization.CultureInfo.CurrentCulture);
@@ -85,6 +88,7 @@ namespace System.Windows.Data
 
         private void OnSourceChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (!string.IsNullOrEmpty(e.PropertyName) && !_watched.Exists(w => w.Key == sender && w.Value == e.PropertyName)) return;
             if (_target.Dispatcher.CheckAccess()) Refresh();
             else _target.Dispatcher.BeginInvoke(Refresh);
         }
@@ -107,7 +111,7 @@ namespace System.Windows.Data
 
         internal void Detach()
         {
-            foreach (var notify in _watched) notify.PropertyChanged -= OnSourceChanged;
+            foreach (var watched in _watched) watched.Key.PropertyChanged -= OnSourceChanged;
             _watched.Clear();
         }
     }

@@ -93,6 +93,8 @@ namespace System.Windows.Controls
 
         private static void OnContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            var old = e.OldValue as FrameworkElement;
+            if (old != null && old.Parent == d) old.Parent = null;
             ((ContentControl)d).AdoptChild(e.NewValue);
         }
 
@@ -224,7 +226,7 @@ namespace System.Windows.Controls
         {
             if (CurrentState == state) return;
             CurrentState = state;
-            WindowsPhone.StandIn.PhoneLog.Print("media " + (Name ?? "element") + " " + state + (Source == null ? "" : " " + Source.OriginalString));
+            WindowsPhone.StandIn.PhoneLog.Print(this, "media " + (Name ?? "element") + " " + state + (Source == null ? "" : " " + Source.OriginalString));
             if (CurrentStateChanged != null) CurrentStateChanged(this, new RoutedEventArgs());
         }
 

@@ -61,6 +61,8 @@ namespace System.Windows.Media.Imaging
     public class BitmapSource : ImageSource
     {
         internal byte[] Bytes;
+        /// <summary>The bytes it was given, if any (a stand-in's own member, for the phone host).</summary>
+        public int ByteCount { get { return Bytes == null ? 0 : Bytes.Length; } }
         public int PixelWidth { get; protected set; }
         public int PixelHeight { get; protected set; }
 

@@ -270,7 +270,7 @@ namespace Microsoft.Phone.Controls
                 _navigating = true;
                 try { SetValue(SourceProperty, uri); }
                 finally { _navigating = false; }
-                PhoneLog.Print("web browser " + (Name ?? "") + " shows " + uri.OriginalString);
+                PhoneLog.Print(this, "web browser " + (Name ?? "") + " shows " + uri.OriginalString);
                 if (Navigated != null) Navigated(this, new NavigationEventArgs(null, uri, NavigationMode.New));
             });
         }

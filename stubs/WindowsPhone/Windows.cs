@@ -17,6 +17,15 @@ namespace WindowsPhone.StandIn
         public static readonly List<string> Lines = new List<string>();
         public static event Action<string> Printed;
 
+        /// <summary>Prints only for an element on the page that the phone shows.</summary>
+        public static void Print(System.Windows.FrameworkElement element, string line)
+        {
+            var root = element;
+            while (root.Parent != null) root = root.Parent;
+            var app = System.Windows.Application.Current;
+            if (app == null || app.RootVisual == null || root == app.RootVisual) Print(line);
+        }
+
         public static void Print(string line)
         {
             lock (Lines) Lines.Add(line);
@@ -176,10 +185,12 @@ namespace System.Windows
         public event EventHandler<System.Windows.Input.ManipulationCompletedEventArgs> ManipulationCompleted;
         public event EventHandler<System.Windows.Input.GestureEventArgs> Tap;
 
-        /// <summary>A finger tap: raises Tap and, for a button, its click.</summary>
+        /// <summary>A finger tap: Tap bubbles up from this element through its parents; a button also clicks.</summary>
         public virtual void RaiseTap()
         {
-            if (Tap != null) Tap(this, new System.Windows.Input.GestureEventArgs());
+            var args = new System.Windows.Input.GestureEventArgs { OriginalSource = this };
+            for (UIElement element = this; element != null && !args.Handled; element = element is FrameworkElement ? ((FrameworkElement)element).Parent : null)
+                if (element.Tap != null) element.Tap(element, args);
         }
 
         public void UpdateLayout() { }

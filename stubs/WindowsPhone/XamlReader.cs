@@ -138,7 +138,7 @@ namespace System.Windows.Markup
                 var local = attribute.Name.LocalName;
                 if (local.Contains("."))
                 {
-                    var owner = ResolveType(XName.Get(local.Split('.')[0], ns == "" ? element.Name.NamespaceName : ns));
+                    var owner = ResolveType(XName.Get(local.Split('.')[0], ns == "" ? element.GetDefaultNamespace().NamespaceName : ns));
                     SetAttached(instance, owner, local.Split('.')[1], attribute.Value, context);
                 }
                 else SetMember(instance, local, attribute.Value, context);

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Shell;
 using System.Windows.Input;
+using TaldeNex.Neurons.Pages.Main;
 
 namespace TaldeNex.Neurons.Pages.Search
 {
@@ -67,6 +68,18 @@ namespace TaldeNex.Neurons.Pages.Search
                 // keyboard.
                 this.Focus();
                 vm.Search.Execute(null);
+            }
+        }
+
+        /// <summary>
+        /// Opens the tapped result in the player, as the main page's lists do.
+        /// </summary>
+        private void searchResultsList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.AddedItems.Count > 0)
+            {
+                ((VideoItemViewModel)e.AddedItems[0]).NavigateToVideo.Execute(null);
+                ((ListBox)sender).SelectedItem = null;
             }
         }
 

@@ -19,6 +19,8 @@ namespace TaldeNex.Neurons.Pages.Splash
         public SplashPage()
         {
             InitializeComponent();
+            Loaded += (sender, e) => DataContext.As<SplashViewModel>().Loaded.Execute(null);
+            Tap += (sender, e) => DataContext.As<SplashViewModel>().OnUserInteractionWithSplashShowLoadingAnimation.Execute(null);
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)

@@ -51,8 +51,17 @@ namespace TaldeNex.Neurons
         }
 
 
+        /// <summary>
+        /// Opens the tapped video, then clears the selection so the same video can be tapped
+        /// again; clearing raises this again with no added item.
+        /// </summary>
         public void ListBoxSelecitonChangedFireRealItemCommand(object sender, SelectionChangedEventArgs e)
         {
+            if (e.AddedItems.Count > 0)
+            {
+                e.AddedItems[0].As<VideoItemViewModel>().NavigateToVideo.Execute(null);
+                sender.As<ListBox>().SelectedItem = null;
+            }
         }
 
         public ImageBrush PanoramaBackground

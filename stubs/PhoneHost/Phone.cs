@@ -217,13 +217,23 @@ namespace PhoneHost
 
         public void Deactivate()
         {
-            Guard(() => { Print("app deactivated"); _service.RaiseDeactivated(); });
+            Guard(() =>
+            {
+                Print("app deactivated");
+                Frame.LeaveApp();
+                _service.RaiseDeactivated();
+            });
             Settle();
         }
 
         public void Activate()
         {
-            Guard(() => { Print("app activated"); _service.RaiseActivated(true); });
+            Guard(() =>
+            {
+                Print("app activated");
+                _service.RaiseActivated(true);
+                Frame.ReturnToApp();
+            });
             Settle();
         }
 

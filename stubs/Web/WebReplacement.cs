@@ -27,6 +27,7 @@ namespace Web.StandIn
         {
             _data = dataFolder ?? Path.Combine(AppContext.BaseDirectory, "data");
             _listener.Start();
+            Address = new Uri("http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/");
             WatchRequests();
             Task.Run(AcceptLoop);
             WarmUp();
@@ -46,7 +47,7 @@ namespace Web.StandIn
         }
 
         /// <summary>The proxy address to hand to WebRequest.DefaultWebProxy.</summary>
-        public Uri Address { get { return new Uri("http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port + "/"); } }
+        public Uri Address { get; private set; }
 
         /// <summary>
         /// True while a request of this process is on its way or being answered, and for half a
@@ -93,6 +94,8 @@ namespace Web.StandIn
             public void OnCompleted() { }
         }
 
+        public static readonly TimeSpan NetworkDelay = TimeSpan.FromMilliseconds(250);
+
         /// <summary>Every URL asked for, in order.</summary>
         public readonly List<string> Requests = new List<string>();
 
@@ -125,6 +128,8 @@ namespace Web.StandIn
                     var requestLine = reader.ReadLine() ?? "";
                     string line;
                     while (!string.IsNullOrEmpty(line = reader.ReadLine())) { }
+                    // The network's own delay: on a phone an answer never comes at once.
+                    Thread.Sleep(NetworkDelay);
                     var parts = requestLine.Split(' ');
                     int status;
                     string type;

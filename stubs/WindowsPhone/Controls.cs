@@ -169,10 +169,18 @@ namespace System.Windows.Controls
         public Uri NavigateUri { get; set; }
     }
 
+    /// <summary>Draws nothing; a new source raises ImageOpened through the dispatcher.</summary>
     public class Image : FrameworkElement
     {
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), null);
+            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), new PropertyMetadata(OnSourceChanged));
+
+        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var image = (Image)d;
+            if (e.NewValue != null)
+                image.Dispatcher.BeginInvoke(() => { if (image.Source == e.NewValue && image.ImageOpened != null) image.ImageOpened(image, new RoutedEventArgs()); });
+        }
         public ImageSource Source { get { return (ImageSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public Stretch Stretch { get; set; }
         public event EventHandler<RoutedEventArgs> ImageOpened;
@@ -304,6 +312,7 @@ namespace System.Windows.Controls
                     element = ItemTemplate == null ? null : ItemTemplate.LoadContent() as FrameworkElement;
                     if (element == null) element = new ContentControl { Content = Convert.ToString(item) };
                     element.DataContext = item;
+                    element = ContainerFor(element, item);
                 }
                 _containers.Add(element);
                 AdoptChild(element);
@@ -312,6 +321,9 @@ namespace System.Windows.Controls
         }
 
         protected virtual void OnItemsChanged() { }
+
+        /// <summary>The container that holds an item built from the template; the item itself here.</summary>
+        protected virtual FrameworkElement ContainerFor(FrameworkElement content, object item) { return content; }
     }
 
     /// <summary>Selecting it selects it in the list that holds it.</summary>
@@ -367,9 +379,12 @@ namespace System.Windows.Controls
             }
             finally { _syncing = false; }
             if (Equals(old, item)) return;
+            OnSelected(index);
             if (SelectionChanged != null)
                 SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, item == null ? new object[0] : new[] { item }));
         }
+
+        protected virtual void OnSelected(int index) { }
 
         protected override void OnItemsChanged()
         {

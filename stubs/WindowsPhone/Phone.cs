@@ -162,6 +162,24 @@ namespace Microsoft.Phone.Controls
             Dispatcher.BeginInvoke(() => { if (Content == page) page.RaiseLoaded(); });
         }
 
+        private static readonly Uri External = new Uri("app://external/");
+
+        /// <summary>The phone leaves the app (Start, a call): the page is navigated from, to an external address.</summary>
+        public void LeaveApp()
+        {
+            LeaveCurrent(External, NavigationMode.New);
+        }
+
+        /// <summary>The user comes back: the page is navigated to again.</summary>
+        public void ReturnToApp()
+        {
+            var page = Content as PhoneApplicationPage;
+            if (page == null) return;
+            var args = new NavigationEventArgs(page, new Uri(page.Path, UriKind.Relative), NavigationMode.Back);
+            if (Navigated != null) Navigated(this, args);
+            page.NavigatedTo(args);
+        }
+
         public void GoBack()
         {
             if (!CanGoBack) throw new InvalidOperationException("There is no page to go back to.");
@@ -211,8 +229,31 @@ namespace Microsoft.Phone.Controls
         public object Header { get; set; }
     }
 
+    public class PivotItemEventArgs : EventArgs
+    {
+        public PivotItemEventArgs(PivotItem item) { Item = item; }
+        public PivotItem Item { get; private set; }
+    }
+
+    /// <summary>Each item shown raises LoadingPivotItem, then LoadedPivotItem through the dispatcher.</summary>
     public class Pivot : Selector
     {
+        public event EventHandler<PivotItemEventArgs> LoadingPivotItem;
+        public event EventHandler<PivotItemEventArgs> LoadedPivotItem;
+
+        protected override void OnSelected(int index)
+        {
+            var item = index >= 0 && index < Containers.Count ? Containers[index] as PivotItem : null;
+            if (item == null) return;
+            if (LoadingPivotItem != null) LoadingPivotItem(this, new PivotItemEventArgs(item));
+            Dispatcher.BeginInvoke(() => { if (SelectedIndex == index && LoadedPivotItem != null) LoadedPivotItem(this, new PivotItemEventArgs(item)); });
+        }
+
+        protected override FrameworkElement ContainerFor(FrameworkElement content, object item)
+        {
+            return new PivotItem { Content = content, DataContext = item };
+        }
+
         public object Title { get; set; }
         public ItemContainerGenerator ItemContainerGenerator { get { return new ItemContainerGenerator(this); } }
     }

@@ -50,12 +50,12 @@ namespace TaldeNex.RalbeZo.Pages.Photos
         }
 
            
-        private void Photo_Loaded(object sender, RoutedEventArgs e)
+        private void PhotosPivot_LoadingPivotItem(object sender, PivotItemEventArgs e)
         {
             RealVM.ImageLoading.Execute(null);
         }
 
-        private void Photo_ImageOpened(object sender, RoutedEventArgs e)
+        private void PhotosPivot_LoadedPivotItem(object sender, PivotItemEventArgs e)
         {
             RealVM.ImageLoaded.Execute(null);
         }

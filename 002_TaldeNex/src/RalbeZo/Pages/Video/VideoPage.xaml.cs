@@ -23,6 +23,8 @@ namespace TaldeNex.RalbeZo.Pages.Video
         public VideoPage()
         {
             InitializeComponent();
+            // Cached at construction, as the photos page does, so the first "show" restores it.
+            _cachedAppBar = ApplicationBar;
             // The app bar toggle runs 200 ms after the media bar message arrives.
             IoC.Get<IMessenger>().Register<MediaBarVisiblityChangedMessage>(this, msg => DispatcherTimerHelper.On(TimeSpan.FromMilliseconds(200), () => OnPhotosDetailsPaneVisiblityChanged(msg)));
             IoC.Get<IMessenger>().Register<SetVideoPlayerCurrentPlaybackPositionMessage>(this, msg => smfPlayer.SeekToPosition(msg.Content));

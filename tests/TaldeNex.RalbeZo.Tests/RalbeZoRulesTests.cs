@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Navigation;
+using GalaSoft.MvvmLight.Messaging;
+using Microsoft.Devices;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+using TaldeNex.Neurons.Framework;
+using TaldeNex.Neurons.Framework.Helpers;
+using TaldeNex.RalbeZo.AppCore;
+using TaldeNex.RalbeZo.Framework;
+using TaldeNex.RalbeZo.ItemViewMoels;
+using TaldeNex.RalbeZo.Pages.ArticleList;
+using TaldeNex.RalbeZo.Services;
+using Web.StandIn;
+using Xunit;
+
+namespace TaldeNex.RalbeZo.Tests
+{
+    /// <summary>The rules the RalbeZo jobs rest on, on the app's classes set up as Initializer sets them up.</summary>
+    public class RalbeZoRulesTests
+    {
+        private static readonly WebReplacement Web = new WebReplacement();
+
+        static RalbeZoRulesTests()
+        {
+            Deployment.Reset();
+            new PhoneApplicationService();
+            System.IO.IsolatedStorage.IsolatedStorageSettings.Folder = Path.Combine(Path.GetTempPath(), "ralbezo-rules-" + Guid.NewGuid());
+            Web.UseAsProxy();
+            Initializer.Init();
+        }
+
+        private static string Data(string file)
+        {
+            return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", file));
+        }
+
+        [Fact]
+        public void The_feed_splits_into_photos_videos_radio_latest_and_articles_dropping_a_video_without_thumbnails()
+        {
+            var model = IoC.Get<IRssItemsToViewModelsTransformer>().Transform(DataService.DeserializeStreamToBusinessObject(Data("ralbezo-news.json")));
+            Assert.Equal(3, model.Photos.Count);
+            Assert.Equal(new Uri("http://www.un.org/av/photo/p2.jpg"), model.Photos[1].ImageUri);
+            Assert.Equal(new[] { "World briefing: ocean health", "World briefing: city gardens" }, model.Videos.Select(v => v.Title));
+            Assert.Equal(new Uri("http://i.ytimg.com/vi/rZoVid00001/default.jpg"), model.Videos[0].ImageUri);
+            Assert.Equal(new Uri("http://www.un.org/radio/news2.mp3"), model.Radio[1].Mp3Uri);
+            Assert.Equal(2, model.Latest.Count);
+            Assert.Equal("Report finds more children in school", model.Articles.Single().Title);
+            Assert.Null(model.Articles.Single().ImageUrl);
+        }
+
+        [Fact]
+        public void An_article_text_is_cleaned_of_markup_and_split_into_paragraphs()
+        {
+            var article = new ArticleItemViewModel
+            {
+                Title = "Aid&#39s arrival: \u0093a start\u0094 &amp; more",
+                HtmlContent = "<p>First <b>bold</b> line.</p><p> </p><p>Second &amp; last.</p>"
+            };
+            Assert.Equal("Aid's arrival: \"a start\" & more", article.Title);
+            Assert.Equal(new[] { "First bold line.", "Second & last." }, article.Paragraphs);
+        }
+
+        [Fact]
+        public void A_tombstoned_section_is_restored_with_its_services_injected()
+        {
+            var section = new SectionViewModel("Africa", "africa");
+            PhoneApplicationService.Current.State["ArticleListViewModel.Data"] = section.ToJsonString();
+            var viewModel = IoC.Get<ArticleListViewModel>();
+            Assert.Equal("Africa", viewModel.Title);
+            Deployment.Current.Dispatcher.Settle(TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
+            Assert.Equal("Solar power for rural markets", viewModel.ArticleViewModels.Single().Title);
+        }
+
+        [Fact]
+        public void Ninject_builds_every_view_model_of_the_locator()
+        {
+            var locator = new ViewModelLocator();
+            foreach (var property in typeof(ViewModelLocator).GetProperties())
+                Assert.NotNull(property.GetValue(locator));
+        }
+
+        [Fact]
+        public void A_media_hub_item_comes_back_from_either_tile_and_an_ordinary_start_has_none()
+        {
+            MediaHistory.Reset();
+            var service = IoC.Get<IZuneMediaHubIntegrationService>();
+            service.PlayingItem(new ZuneHistoryItem("Ocean health", "World Briefing", "http://i.ytimg.com/vi/rZoVid00001/default.jpg", "http://www.youtube.com/watch?v=rZoVid00001", "IsVideo"));
+            Deployment.Current.Dispatcher.Settle(TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
+
+            Assert.Equal("World Briefing", MediaHistory.Instance.NowPlaying.Title);
+            Assert.True(MediaHistory.Instance.NowPlaying.ImageStream.Length > 0);
+            foreach (var tile in new[] { MediaHistory.Instance.RecentPlays.Single(), MediaHistory.Instance.NowPlaying })
+            {
+                var item = service.LoadHistoryOrNowPlayingTileClick(new NavigationContext(PhoneApplicationFrame.ParseQuery(MediaHistory.QueryOf(tile))));
+                Assert.Equal("Ocean health", item.Title);
+                Assert.Equal("http://www.youtube.com/watch?v=rZoVid00001", item.Source);
+                Assert.Equal("IsVideo", item.Tag);
+                Assert.Equal(tile == MediaHistory.Instance.NowPlaying, item.IsNowPlayingRestore);
+            }
+            Assert.Null(service.LoadHistoryOrNowPlayingTileClick(new NavigationContext(PhoneApplicationFrame.ParseQuery(""))));
+        }
+    }
+}

@@ -51,37 +51,17 @@ namespace System.Windows.Controls
     }
 
     public class RowDefinition { public object Height { get; set; } }
-    public class ColumnDefinition { public object Width { get; set; } }
 
     public class Grid : Panel
     {
         public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), null);
-        public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), null);
 
-        public Grid() { RowDefinitions = new List<RowDefinition>(); ColumnDefinitions = new List<ColumnDefinition>(); }
+        public Grid() { RowDefinitions = new List<RowDefinition>(); }
         public List<RowDefinition> RowDefinitions { get; private set; }
-        public List<ColumnDefinition> ColumnDefinitions { get; private set; }
         public static void SetRow(UIElement element, int value) { element.SetValue(RowProperty, value); }
-        public static int GetRow(UIElement element) { return (int)element.GetValue(RowProperty); }
-        public static void SetColumn(UIElement element, int value) { element.SetValue(ColumnProperty, value); }
-        public static int GetColumn(UIElement element) { return (int)element.GetValue(ColumnProperty); }
     }
 
-    public enum Orientation { Vertical, Horizontal }
-
-    public class StackPanel : Panel
-    {
-        public Orientation Orientation { get; set; }
-    }
-
-    [ContentProperty("Child")]
-    public class Border : FrameworkElement
-    {
-        private UIElement _child;
-        public UIElement Child { get { return _child; } set { _child = value; AdoptChild(value); } }
-        public Brush Background { get; set; }
-        public override IEnumerable<FrameworkElement> LogicalChildren { get { yield return _child as FrameworkElement; } }
-    }
+    public class StackPanel : Panel { }
 
     [ContentProperty("Content")]
     public class ContentControl : Control
@@ -101,8 +81,6 @@ namespace System.Windows.Controls
         public override IEnumerable<FrameworkElement> LogicalChildren { get { yield return Content as FrameworkElement; } }
     }
 
-    public class UserControl : ContentControl { }
-
 }
 
 namespace System.Windows.Shapes
@@ -112,8 +90,6 @@ namespace System.Windows.Shapes
 
 namespace System.Windows.Controls
 {
-
-    public class ScrollViewer : ContentControl { }
 
     public class TextBlock : FrameworkElement
     {
@@ -131,7 +107,6 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty TextProperty =
             DependencyProperty.Register("Text", typeof(string), typeof(TextBox), new PropertyMetadata(""));
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
-        public string InputScope { get; set; }
 
         /// <summary>The user types: the text, then Enter if asked.</summary>
         public void Type(string text, bool pressEnter)
@@ -164,11 +139,6 @@ namespace System.Windows.Controls
 
     public class Button : ButtonBase { }
 
-    public class HyperlinkButton : ButtonBase
-    {
-        public Uri NavigateUri { get; set; }
-    }
-
     /// <summary>Draws nothing; a new source raises ImageOpened through the dispatcher.</summary>
     public class Image : FrameworkElement
     {
@@ -184,19 +154,12 @@ namespace System.Windows.Controls
         public ImageSource Source { get { return (ImageSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public Stretch Stretch { get; set; }
         public event EventHandler<RoutedEventArgs> ImageOpened;
-        public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-    }
-
-    public class ExceptionRoutedEventArgs : RoutedEventArgs
-    {
-        public Exception ErrorException { get; set; }
     }
 
     public class ProgressBar : Control
     {
         public bool IsIndeterminate { get; set; }
         public double LargeChange { get; set; }
-        public double Value { get; set; }
     }
 
     /// <summary>Moves to Playing through the dispatcher when given a source, and raises its events.</summary>
@@ -205,17 +168,10 @@ namespace System.Windows.Controls
         public static readonly DependencyProperty SourceProperty =
             DependencyProperty.Register("Source", typeof(Uri), typeof(MediaElement), new PropertyMetadata(OnSourceChanged));
 
-        public MediaElement() { AutoPlay = true; }
-
         public Uri Source { get { return (Uri)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
-        public bool AutoPlay { get; set; }
-        public Stretch Stretch { get; set; }
         public MediaElementState CurrentState { get; private set; }
-        public TimeSpan Position { get; set; }
 
         public event RoutedEventHandler CurrentStateChanged;
-        public event RoutedEventHandler MediaOpened;
-        public event RoutedEventHandler MediaEnded;
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -224,9 +180,7 @@ namespace System.Windows.Controls
             media.ChangeState(MediaElementState.Opening);
             media.Dispatcher.BeginInvoke(() =>
             {
-                if (media.Source != e.NewValue) return;
-                if (media.MediaOpened != null) media.MediaOpened(media, new RoutedEventArgs());
-                if (media.AutoPlay) media.Play();
+                if (media.Source == e.NewValue) media.ChangeState(MediaElementState.Playing);
             });
         }
 
@@ -238,16 +192,7 @@ namespace System.Windows.Controls
             if (CurrentStateChanged != null) CurrentStateChanged(this, new RoutedEventArgs());
         }
 
-        public void Play() { if (Source != null) ChangeState(MediaElementState.Playing); }
         public void Pause() { if (CurrentState == MediaElementState.Playing) ChangeState(MediaElementState.Paused); }
-        public void Stop() { if (Source != null) ChangeState(MediaElementState.Stopped); }
-
-        /// <summary>The media plays to its end.</summary>
-        public void End()
-        {
-            ChangeState(MediaElementState.Stopped);
-            if (MediaEnded != null) MediaEnded(this, new RoutedEventArgs());
-        }
     }
 
     public class SelectionChangedEventArgs : RoutedEventArgs

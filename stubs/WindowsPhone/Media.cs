@@ -118,13 +118,12 @@ namespace System.Windows.Media.Imaging
 
 namespace System.Windows.Input
 {
-    public enum Key { None, Enter, Back, Space }
+    public enum Key { None, Enter }
 
     public class KeyEventArgs : RoutedEventArgs
     {
         public KeyEventArgs(Key key) { Key = key; }
         public Key Key { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);

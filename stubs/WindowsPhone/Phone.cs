@@ -25,26 +25,12 @@ namespace Microsoft.Phone
             return new Dictionary<object, object>
             {
                 { "PhoneLightThemeVisibility", Visibility.Collapsed },
-                { "PhoneDarkThemeVisibility", Visibility.Visible },
                 { "PhoneFontFamilyNormal", new FontFamily("Segoe WP") },
                 { "PhoneFontFamilySemiBold", new FontFamily("Segoe WP Semibold") },
-                { "PhoneFontFamilySemiLight", new FontFamily("Segoe WP SemiLight") },
-                { "PhoneFontSizeSmall", 18.667 },
                 { "PhoneFontSizeNormal", 20.0 },
-                { "PhoneFontSizeMedium", 22.667 },
-                { "PhoneFontSizeLarge", 32.0 },
                 { "PhoneForegroundBrush", new SolidColorBrush("#FFFFFFFF") },
-                { "PhoneBackgroundBrush", new SolidColorBrush("#FF000000") },
-                { "PhoneAccentBrush", new SolidColorBrush("#FF1BA1E2") },
-                { "PhoneSubtleBrush", new SolidColorBrush("#99FFFFFF") },
                 { "PhoneTextNormalStyle", new Style() },
-                { "PhoneTextSubtleStyle", new Style() },
                 { "PhoneTextTitle1Style", new Style() },
-                { "PhoneTextTitle2Style", new Style() },
-                { "PhoneTextTitle3Style", new Style() },
-                { "PhoneTextLargeStyle", new Style() },
-                { "PhoneTextExtraLargeStyle", new Style() },
-                { "PhoneTextSmallStyle", new Style() },
             };
         }
     }
@@ -55,7 +41,7 @@ namespace Microsoft.Phone.Controls
     public enum SupportedPageOrientation { Portrait, Landscape, PortraitOrLandscape }
     public enum PageOrientation { None, Portrait, Landscape, PortraitUp, PortraitDown, LandscapeLeft, LandscapeRight }
 
-    public class PhoneApplicationPage : UserControl
+    public class PhoneApplicationPage : ContentControl
     {
         public PhoneApplicationPage()
         {
@@ -290,7 +276,6 @@ namespace Microsoft.Phone.Controls
         private bool _navigating;
 
         public Uri Source { get { return (Uri)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
-        public bool IsScriptEnabled { get; set; }
 
         public event EventHandler<NavigatingEventArgs> Navigating;
         public event EventHandler<NavigationEventArgs> Navigated;
@@ -424,7 +409,6 @@ namespace Microsoft.Phone.Shell
     public interface IApplicationBar
     {
         bool IsVisible { get; set; }
-        bool IsMenuEnabled { get; set; }
         IList Buttons { get; }
         IList MenuItems { get; }
     }
@@ -434,8 +418,6 @@ namespace Microsoft.Phone.Shell
     {
         public ApplicationBar() { IsVisible = true; Buttons = new List<object>(); MenuItems = new List<object>(); }
         public bool IsVisible { get; set; }
-        public bool IsMenuEnabled { get; set; }
-        public double Opacity { get; set; }
         public IList Buttons { get; private set; }
         public IList MenuItems { get; private set; }
     }

@@ -175,11 +175,8 @@ namespace System.Windows
     {
         public static readonly DependencyProperty VisibilityProperty =
             DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), new PropertyMetadata(Visibility.Visible));
-        public static readonly DependencyProperty OpacityProperty =
-            DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
-        public double Opacity { get { return (double)GetValue(OpacityProperty); } set { SetValue(OpacityProperty, value); } }
 
         public event EventHandler<System.Windows.Input.ManipulationStartedEventArgs> ManipulationStarted;
         public event EventHandler<System.Windows.Input.ManipulationCompletedEventArgs> ManipulationCompleted;

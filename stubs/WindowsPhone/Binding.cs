@@ -10,12 +10,6 @@ namespace System.Windows.Data
 {
     public enum BindingMode { OneWay, OneTime, TwoWay }
 
-    public interface IValueConverter
-    {
-        object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
-        object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
-    }
-
     public class Binding
     {
         public Binding() { }
@@ -23,9 +17,6 @@ namespace System.Windows.Data
         public PropertyPath Path { get; set; }
         public BindingMode Mode { get; set; }
         public object Source { get; set; }
-        public string ElementName { get; set; }
-        public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
     }
 
     public class BindingExpression
@@ -45,7 +36,7 @@ namespace System.Windows.Data
 
         public Binding ParentBinding { get; private set; }
 
-        internal bool UsesDataContext { get { return ParentBinding.Source == null && ParentBinding.ElementName == null; } }
+        internal bool UsesDataContext { get { return ParentBinding.Source == null; } }
 
         private object Root
         {
@@ -54,7 +45,6 @@ namespace System.Windows.Data
                 if (ParentBinding.Source != null) return ParentBinding.Source;
                 var element = _target as FrameworkElement;
                 if (element == null) return null;
-                if (ParentBinding.ElementName != null) return element.FindName(ParentBinding.ElementName);
                 // A binding of DataContext itself reads the parent's context.
                 if (_property == FrameworkElement.DataContextProperty) return element.Parent == null ? null : element.Parent.DataContext;
                 return element.DataContext;
@@ -79,8 +69,6 @@ namespace System.Windows.Data
                 try { value = property.GetValue(value, null); }
                 catch (TargetInvocationException) { value = null; break; }
             }
-            if (ParentBinding.Converter != null)
-                value = ParentBinding.Converter.Convert(value, _property.PropertyType, ParentBinding.ConverterParameter, System.Globalization.CultureInfo.CurrentCulture);
             _updating = true;
             try { _target.SetValueCore(_property, XamlReader.ConvertValue(value, _property.PropertyType)); }
             finally { _updating = false; }
@@ -102,8 +90,6 @@ namespace System.Windows.Data
         {
             if (_leafOwner == null || _leafProperty == null || !_leafProperty.CanWrite) return;
             object value = _target.GetValue(_property);
-            if (ParentBinding.Converter != null)
-                value = ParentBinding.Converter.ConvertBack(value, _leafProperty.PropertyType, ParentBinding.ConverterParameter, System.Globalization.CultureInfo.CurrentCulture);
             _updating = true;
             try { _leafProperty.SetValue(_leafOwner, XamlReader.ConvertValue(value, _leafProperty.PropertyType), null); }
             finally { _updating = false; }

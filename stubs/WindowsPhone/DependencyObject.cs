@@ -35,8 +35,6 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        public static readonly object UnsetValue = new object();
-
         private DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata)
         {
             Name = name; PropertyType = propertyType; OwnerType = ownerType;
@@ -86,8 +84,6 @@ namespace System.Windows
 
         public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
 
-        public bool CheckAccess() { return Dispatcher.CheckAccess(); }
-
         public object GetValue(DependencyProperty dp)
         {
             object value;
@@ -116,15 +112,6 @@ namespace System.Windows
             var old = GetValue(dp);
             _values[dp] = value;
             if (!Equals(old, value)) OnPropertyChanged(new DependencyPropertyChangedEventArgs(dp, old, value));
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            ClearBinding(dp);
-            var old = GetValue(dp);
-            _values.Remove(dp);
-            var now = GetValue(dp);
-            if (!Equals(old, now)) OnPropertyChanged(new DependencyPropertyChangedEventArgs(dp, old, now));
         }
 
         internal void ClearBinding(DependencyProperty dp)

@@ -20,9 +20,6 @@ namespace System.Windows.Threading
         /// <summary>The virtual time since the app started.</summary>
         public TimeSpan Now { get; private set; }
 
-        /// <summary>Makes the calling thread the UI thread.</summary>
-        public void TakeOver() { _uiThread = Thread.CurrentThread; }
-
         public bool CheckAccess() { return Thread.CurrentThread == _uiThread; }
 
         public void BeginInvoke(Action a) { _queue.Enqueue(a); _posted.Set(); }

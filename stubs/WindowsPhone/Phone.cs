@@ -88,7 +88,6 @@ namespace Microsoft.Phone.Controls
         public event NavigationFailedEventHandler NavigationFailed;
 
         public bool CanGoBack { get { return _backStack.Count > 0; } }
-        public IEnumerable<PhoneApplicationPage> BackStack { get { return _backStack; } }
 
         /// <summary>The navigation happens on the UI thread after the caller's work, as on the phone.</summary>
         public bool Navigate(Uri source)

@@ -14,7 +14,6 @@ namespace WindowsPhone.StandIn
     /// <summary>What the phone shows besides the page: one line for each thing a person would see.</summary>
     public static class PhoneLog
     {
-        public static readonly List<string> Lines = new List<string>();
         public static event Action<string> Printed;
 
         /// <summary>Prints only for an element on the page that the phone shows.</summary>
@@ -28,7 +27,6 @@ namespace WindowsPhone.StandIn
 
         public static void Print(string line)
         {
-            lock (Lines) Lines.Add(line);
             if (Printed != null) Printed(line);
         }
     }

@@ -300,9 +300,6 @@ namespace System.Windows.Markup
                             case "Path": binding.Path = new PropertyPath(value); break;
                             case "Mode": binding.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), value); break;
                             case "Source": binding.Source = IsMarkup(value) ? Evaluate(value, context) : value; break;
-                            case "ElementName": binding.ElementName = value; break;
-                            case "Converter": binding.Converter = (IValueConverter)Evaluate(value, context); break;
-                            case "ConverterParameter": binding.ConverterParameter = value; break;
                         }
                     }
                     return binding;

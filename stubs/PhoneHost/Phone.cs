@@ -295,7 +295,7 @@ namespace PhoneHost
         private static string Source(System.Windows.Media.ImageSource source)
         {
             var bitmap = source as BitmapImage;
-            if (bitmap != null && bitmap.UriSource != null) return bitmap.UriSource.OriginalString;
+            if (bitmap != null && bitmap.UriSource != null) return bitmap.UriSource.OriginalString + (AppFiles.IsMissing(bitmap.UriSource) ? " (missing)" : "");
             return bitmap != null && bitmap.ByteCount > 0 ? "(downloaded, " + bitmap.ByteCount + " bytes)" : "(none)";
         }
 
@@ -312,9 +312,10 @@ namespace PhoneHost
             return string.Join(" | ", parts);
         }
 
-        /// <summary>The phone ends a running app when it is put away.</summary>
+        /// <summary>The phone lets in what is on its way, then ends a running app when it is put away.</summary>
         public void Dispose()
         {
+            Settle();
             if (IsRunning && App != null) App.RaiseExit();
             IsRunning = false;
             PhoneLog.Printed -= OnPrinted;

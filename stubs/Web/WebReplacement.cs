@@ -50,14 +50,15 @@ namespace Web.StandIn
         public Uri Address { get; private set; }
 
         /// <summary>
-        /// True while a request of this process is on its way or being answered, and for half a
-        /// second after an answer, while the app's callback reads it.
+        /// True while a request of this process is on its way or being answered, for half a
+        /// second after an answer, while the app's callback reads it, and while work waits for a
+        /// pool thread (a callback that has not yet run).
         /// </summary>
         public bool IsBusy
         {
             get
             {
-                return Volatile.Read(ref _busy) > 0 || Volatile.Read(ref _inFlight) > 0 ||
+                return Volatile.Read(ref _busy) > 0 || Volatile.Read(ref _inFlight) > 0 || ThreadPool.PendingWorkItemCount > 0 ||
                        Environment.TickCount64 - Interlocked.Read(ref _lastAnswer) < 500;
             }
         }
@@ -113,11 +114,11 @@ namespace Web.StandIn
                 try { client = await _listener.AcceptTcpClientAsync(); }
                 catch (Exception) { return; }
                 Interlocked.Increment(ref _busy);
-                _ = Task.Run(() => Serve(client));
+                _ = Serve(client);
             }
         }
 
-        private void Serve(TcpClient client)
+        private async Task Serve(TcpClient client)
         {
             try
             {
@@ -125,79 +126,70 @@ namespace Web.StandIn
                 using (var stream = client.GetStream())
                 {
                     var reader = new StreamReader(stream, Encoding.ASCII);
-                    var requestLine = reader.ReadLine() ?? "";
+                    var requestLine = await reader.ReadLineAsync() ?? "";
                     string line;
-                    while (!string.IsNullOrEmpty(line = reader.ReadLine())) { }
+                    while (!string.IsNullOrEmpty(line = await reader.ReadLineAsync())) { }
                     // The network's own delay: on a phone an answer never comes at once.
-                    Thread.Sleep(NetworkDelay);
+                    await Task.Delay(NetworkDelay);
                     var parts = requestLine.Split(' ');
-                    int status;
-                    string type;
-                    byte[] body;
+                    Answer answer;
                     try
                     {
                         var url = new Uri(parts[1]);
                         lock (Requests) Requests.Add(url.OriginalString);
-                        body = Answer(url, out status, out type);
+                        answer = await AnswerFor(url);
                     }
-                    catch (Exception ex)
-                    {
-                        status = 500; type = "text/plain"; body = Encoding.UTF8.GetBytes(ex.Message);
-                    }
-                    if (body == null) { status = 404; type = "text/plain"; body = Encoding.UTF8.GetBytes("Not found"); }
-                    var head = "HTTP/1.1 " + status + " " + (status == 200 ? "OK" : status == 404 ? "Not Found" : "Error") + "\r\n" +
-                               "Content-Type: " + type + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+                    catch (FileNotFoundException) { answer = new Answer(); }
+                    catch (Exception ex) { answer = new Answer { Status = 500, Type = "text/plain", Body = Encoding.UTF8.GetBytes(ex.Message) }; }
+                    if (answer.Body == null) answer = new Answer { Status = 404, Type = "text/plain", Body = Encoding.UTF8.GetBytes("Not found") };
+                    var head = "HTTP/1.1 " + answer.Status + " " + (answer.Status == 200 ? "OK" : answer.Status == 404 ? "Not Found" : "Error") + "\r\n" +
+                               "Content-Type: " + answer.Type + "\r\nContent-Length: " + answer.Body.Length + "\r\nConnection: close\r\n\r\n";
                     var headBytes = Encoding.ASCII.GetBytes(head);
-                    stream.Write(headBytes, 0, headBytes.Length);
-                    stream.Write(body, 0, body.Length);
+                    await stream.WriteAsync(headBytes, 0, headBytes.Length);
+                    await stream.WriteAsync(answer.Body, 0, answer.Body.Length);
                 }
             }
             catch (IOException) { }
             finally { Interlocked.Decrement(ref _busy); }
         }
 
-        /// <summary>The answer to one URL, or null for 404.</summary>
-        public byte[] Answer(Uri url, out int status, out string type)
+        /// <summary>One answer: its status, content type and body (null for 404).</summary>
+        private class Answer
         {
-            status = 200;
-            type = "application/json";
+            public int Status = 200;
+            public string Type = "application/json";
+            public byte[] Body;
+        }
+
+        /// <summary>The answer to one URL; a data file it needs and lacks is a 404.</summary>
+        private async Task<Answer> AnswerFor(Uri url)
+        {
+            var answer = new Answer();
             var query = ParseQuery(url.Query);
             if (url.Host == "pipes.yahoo.com")
             {
                 string id;
                 query.TryGetValue("_id", out id);
-                if (query.ContainsKey("videoid")) return Json(VideoLookup(query["videoid"]));
-                if (id == "YOUR_NEURONS_PIPE_ID") return Json(Feed(NeuronsItems()));
-                if (id == "d6c05a02fcaf26f791cee802a6026c50") return Json(Feed(Search(query)));
-                if (id == "YOUR_NEWS_PIPE_ID") return File.ReadAllBytes(Path.Combine(_data, "ralbezo-news.json"));
-                if (id == "YOUR_FEED_PIPE_ID" && query.ContainsKey("feedurl")) return Section(query["feedurl"]);
-                return null;
+                if (query.ContainsKey("videoid")) answer.Body = Json(VideoLookup(query["videoid"]));
+                else if (id == "YOUR_NEURONS_PIPE_ID") answer.Body = Json(Feed(NeuronsItems()));
+                else if (id == "d6c05a02fcaf26f791cee802a6026c50") answer.Body = Json(Feed(Search(query)));
+                else if (id == "YOUR_NEWS_PIPE_ID") answer.Body = File.ReadAllBytes(Path.Combine(_data, "ralbezo-news.json"));
+                else if (id == "YOUR_FEED_PIPE_ID" && query.ContainsKey("feedurl")) answer.Body = Section(query["feedurl"]);
+                return answer;
             }
             if (url.Host == "api.microsofttranslator.com" && url.AbsolutePath == "/V2/Http.svc/Speak")
             {
-                type = "audio/wav";
+                answer.Type = "audio/wav";
                 string text;
-                return query.TryGetValue("text", out text) ? Speak(text) : null;
+                if (query.TryGetValue("text", out text)) answer.Body = await Speak(text);
+                return answer;
             }
-            var file = Path.Combine(_data, url.Host, url.AbsolutePath.TrimStart('/'));
-            if (url.AbsolutePath.Length > 1 && File.Exists(file)) { type = TypeOf(file); return File.ReadAllBytes(file); }
             if (Regex.IsMatch(url.AbsolutePath, @"\.(jpe?g|png)$", RegexOptions.IgnoreCase) && DataMentions(url.OriginalString))
             {
-                type = "image/jpeg";
-                return File.ReadAllBytes(Path.Combine(_data, "placeholder.jpg"));
+                answer.Type = "image/jpeg";
+                answer.Body = File.ReadAllBytes(Path.Combine(_data, "placeholder.jpg"));
             }
-            return null;
-        }
-
-        private static string TypeOf(string file)
-        {
-            switch (Path.GetExtension(file).ToLowerInvariant())
-            {
-                case ".jpg": case ".jpeg": return "image/jpeg";
-                case ".png": return "image/png";
-                case ".json": return "application/json";
-                default: return "application/octet-stream";
-            }
+            return answer;
         }
 
         /// <summary>Dates go out as the feed wrote them, "\/Date(ms)\/", which the apps' parser needs.</summary>
@@ -237,23 +229,27 @@ namespace Web.StandIn
             return new JsonObject { ["count"] = items.Count, ["value"] = new JsonObject { ["items"] = items } };
         }
 
-        /// <summary>The text spoken by Debian's espeak-ng, as WAV.</summary>
-        private static byte[] Speak(string text)
+        /// <summary>How long espeak-ng may take for one text before the answer fails.</summary>
+        public static readonly TimeSpan SpeechTimeLimit = TimeSpan.FromSeconds(20);
+
+        /// <summary>The text spoken by Debian's espeak-ng, as WAV; the text comes after "--", so none is read as an option.</summary>
+        private static async Task<byte[]> Speak(string text)
         {
             var file = Path.GetTempFileName();
             try
             {
                 var start = new ProcessStartInfo("espeak-ng") { UseShellExecute = false, RedirectStandardError = true };
-                start.ArgumentList.Add("-w");
-                start.ArgumentList.Add(file);
-                start.ArgumentList.Add(text);
+                foreach (var argument in new[] { "-w", file, "--", text }) start.ArgumentList.Add(argument);
                 using (var process = Process.Start(start))
+                using (var limit = new CancellationTokenSource(SpeechTimeLimit))
                 {
-                    process.StandardError.ReadToEnd();
-                    process.WaitForExit();
+                    var errors = process.StandardError.ReadToEndAsync();
+                    try { await process.WaitForExitAsync(limit.Token); }
+                    catch (OperationCanceledException) { process.Kill(); throw new TimeoutException("espeak-ng took too long"); }
+                    await errors;
                     if (process.ExitCode != 0) throw new InvalidOperationException("espeak-ng failed");
                 }
-                return File.ReadAllBytes(file);
+                return await File.ReadAllBytesAsync(file);
             }
             finally { File.Delete(file); }
         }

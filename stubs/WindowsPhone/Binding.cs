@@ -8,7 +8,7 @@ using System.Windows.Markup;
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay, OneTime, TwoWay }
+    public enum BindingMode { OneWay, TwoWay }
 
     public class Binding
     {

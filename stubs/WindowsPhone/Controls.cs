@@ -98,8 +98,6 @@ namespace System.Windows.Controls
         public string Text { get { return (string)GetValue(TextProperty); } set { SetValue(TextProperty, value); } }
         public string TextWrapping { get; set; }
         public double FontSize { get; set; }
-        public FontFamily FontFamily { get; set; }
-        public Brush Foreground { get; set; }
     }
 
     public class TextBox : Control
@@ -139,21 +137,14 @@ namespace System.Windows.Controls
 
     public class Button : ButtonBase { }
 
-    /// <summary>Draws nothing; a new source raises ImageOpened through the dispatcher.</summary>
+    /// <summary>Draws nothing.</summary>
     public class Image : FrameworkElement
     {
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), new PropertyMetadata(OnSourceChanged));
+            DependencyProperty.Register("Source", typeof(ImageSource), typeof(Image), null);
 
-        private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var image = (Image)d;
-            if (e.NewValue != null)
-                image.Dispatcher.BeginInvoke(() => { if (image.Source == e.NewValue && image.ImageOpened != null) image.ImageOpened(image, new RoutedEventArgs()); });
-        }
         public ImageSource Source { get { return (ImageSource)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public Stretch Stretch { get; set; }
-        public event EventHandler<RoutedEventArgs> ImageOpened;
     }
 
     public class ProgressBar : Control
@@ -162,7 +153,15 @@ namespace System.Windows.Controls
         public double LargeChange { get; set; }
     }
 
-    /// <summary>Moves to Playing through the dispatcher when given a source, and raises its events.</summary>
+    public class ExceptionRoutedEventArgs : RoutedEventArgs
+    {
+        public Exception ErrorException { get; internal set; }
+    }
+
+    /// <summary>
+    /// Moves to Playing through the dispatcher when given a source, and raises its events; a file
+    /// of the app's own that it does not hold closes it and raises MediaFailed.
+    /// </summary>
     public class MediaElement : FrameworkElement
     {
         public static readonly DependencyProperty SourceProperty =
@@ -172,6 +171,7 @@ namespace System.Windows.Controls
         public MediaElementState CurrentState { get; private set; }
 
         public event RoutedEventHandler CurrentStateChanged;
+        public event EventHandler<ExceptionRoutedEventArgs> MediaFailed;
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -180,7 +180,10 @@ namespace System.Windows.Controls
             media.ChangeState(MediaElementState.Opening);
             media.Dispatcher.BeginInvoke(() =>
             {
-                if (media.Source == e.NewValue) media.ChangeState(MediaElementState.Playing);
+                if (media.Source != e.NewValue) return;
+                if (!WindowsPhone.StandIn.AppFiles.IsMissing(media.Source)) { media.ChangeState(MediaElementState.Playing); return; }
+                media.ChangeState(MediaElementState.Closed);
+                if (media.MediaFailed != null) media.MediaFailed(media, new ExceptionRoutedEventArgs { ErrorException = new IO.FileNotFoundException("No media at " + media.Source.OriginalString) });
             });
         }
 
@@ -197,9 +200,8 @@ namespace System.Windows.Controls
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { RemovedItems = removedItems; AddedItems = addedItems; }
+        public SelectionChangedEventArgs(IList addedItems) { AddedItems = addedItems; }
         public IList AddedItems { get; private set; }
-        public IList RemovedItems { get; private set; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -326,7 +328,7 @@ namespace System.Windows.Controls
             if (Equals(old, item)) return;
             OnSelected(index);
             if (SelectionChanged != null)
-                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, item == null ? new object[0] : new[] { item }));
+                SelectionChanged(this, new SelectionChangedEventArgs(item == null ? new object[0] : new[] { item }));
         }
 
         protected virtual void OnSelected(int index) { }

@@ -35,25 +35,23 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        private DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata)
+        private DependencyProperty(Type propertyType, PropertyMetadata metadata)
         {
-            Name = name; PropertyType = propertyType; OwnerType = ownerType;
+            PropertyType = propertyType;
             Metadata = metadata ?? new PropertyMetadata(null);
         }
 
-        public string Name { get; private set; }
         public Type PropertyType { get; private set; }
-        public Type OwnerType { get; private set; }
         public PropertyMetadata Metadata { get; private set; }
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            return new DependencyProperty(name, propertyType, ownerType, typeMetadata);
+            return new DependencyProperty(propertyType, typeMetadata);
         }
 
         public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
         {
-            return new DependencyProperty(name, propertyType, ownerType, defaultMetadata);
+            return new DependencyProperty(propertyType, defaultMetadata);
         }
 
         public object DefaultValue

@@ -24,8 +24,6 @@ namespace System.Windows.Threading
 
         public void BeginInvoke(Action a) { _queue.Enqueue(a); _posted.Set(); }
 
-        public void BeginInvoke(Delegate d, params object[] args) { BeginInvoke(() => d.DynamicInvoke(args)); }
-
         /// <summary>Raised, on the UI thread, with an exception that queued work or a timer threw.</summary>
         public event Action<Exception> UnhandledException;
 

@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Markup;
 
 namespace System.Windows.Media
 {
@@ -51,6 +53,50 @@ namespace System.Windows.Media
         public static int GetChildrenCount(DependencyObject reference) { return Children(reference).Count; }
 
         public static DependencyObject GetChild(DependencyObject reference, int childIndex) { return Children(reference)[childIndex]; }
+    }
+}
+
+namespace System.Windows.Media.Animation
+{
+    public class Timeline
+    {
+        internal string TargetName;
+        internal string TargetProperty;
+    }
+
+    /// <summary>A visual state's storyboard: each animation sets its key frame's value at once.</summary>
+    [ContentProperty("Children")]
+    public class Storyboard : Timeline
+    {
+        public Storyboard() { Children = new List<Timeline>(); }
+        public List<Timeline> Children { get; private set; }
+
+        public static void SetTargetName(Timeline element, string name) { element.TargetName = name; }
+        public static void SetTargetProperty(Timeline element, string path) { element.TargetProperty = path; }
+
+        /// <summary>Sets each animation's value on the element that the scope's names hold.</summary>
+        internal void Begin(FrameworkElement scope)
+        {
+            foreach (ObjectAnimationUsingKeyFrames animation in Children)
+            {
+                var target = scope.FindName(animation.TargetName) as DependencyObject;
+                var property = target == null ? null : DependencyProperty.Find(target.GetType(), animation.TargetProperty);
+                if (property == null || animation.KeyFrames.Count == 0) continue;
+                target.SetValue(property, Markup.XamlReader.ConvertValue(animation.KeyFrames.Last().Value, property.PropertyType));
+            }
+        }
+    }
+
+    [ContentProperty("KeyFrames")]
+    public class ObjectAnimationUsingKeyFrames : Timeline
+    {
+        public ObjectAnimationUsingKeyFrames() { KeyFrames = new List<DiscreteObjectKeyFrame>(); }
+        public List<DiscreteObjectKeyFrame> KeyFrames { get; private set; }
+    }
+
+    public class DiscreteObjectKeyFrame
+    {
+        public object Value { get; set; }
     }
 }
 
@@ -139,21 +185,17 @@ namespace System.Windows.Input
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Forward, Refresh }
-
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode mode) { Content = content; Uri = uri; NavigationMode = mode; }
+        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
         public object Content { get; private set; }
         public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigatingCancelEventArgs : System.ComponentModel.CancelEventArgs
     {
-        public NavigatingCancelEventArgs(Uri uri, NavigationMode mode) { Uri = uri; NavigationMode = mode; }
+        public NavigatingCancelEventArgs(Uri uri) { Uri = uri; }
         public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs

@@ -57,16 +57,11 @@ namespace Microsoft.Phone.Controls
         /// <summary>The path it was navigated to.</summary>
         public string Path { get; internal set; }
 
-        public event EventHandler<CancelEventArgs> BackKeyPress;
-
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
         protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
         protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e) { }
 
-        protected virtual void OnBackKeyPress(CancelEventArgs e)
-        {
-            if (BackKeyPress != null) BackKeyPress(this, e);
-        }
+        protected virtual void OnBackKeyPress(CancelEventArgs e) { }
 
         internal void NavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
         internal void NavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
@@ -121,27 +116,27 @@ namespace Microsoft.Phone.Controls
             page.Path = path;
             page.NavigationContext = new NavigationContext(ParseQuery(query));
             var current = Content as PhoneApplicationPage;
-            if (!LeaveCurrent(source, NavigationMode.New)) return;
+            if (!LeaveCurrent(source)) return;
             if (current != null) _backStack.Push(current);
-            Enter(page, source, NavigationMode.New);
+            Enter(page, source);
         }
 
-        private bool LeaveCurrent(Uri target, NavigationMode mode)
+        private bool LeaveCurrent(Uri target)
         {
-            var navigating = new NavigatingCancelEventArgs(target, mode);
+            var navigating = new NavigatingCancelEventArgs(target);
             if (Navigating != null) Navigating(this, navigating);
             var current = Content as PhoneApplicationPage;
             if (current != null) current.NavigatingFrom(navigating);
             if (navigating.Cancel) return false;
-            if (current != null) current.NavigatedFrom(new NavigationEventArgs(null, target, mode));
+            if (current != null) current.NavigatedFrom(new NavigationEventArgs(null, target));
             return true;
         }
 
-        private void Enter(PhoneApplicationPage page, Uri source, NavigationMode mode)
+        private void Enter(PhoneApplicationPage page, Uri source)
         {
             Content = page;
             PhoneLog.Print("navigated to " + source.OriginalString);
-            var args = new NavigationEventArgs(page, source, mode);
+            var args = new NavigationEventArgs(page, source);
             if (Navigated != null) Navigated(this, args);
             page.NavigatedTo(args);
             Dispatcher.BeginInvoke(() => { if (Content == page) page.RaiseLoaded(); });
@@ -152,7 +147,7 @@ namespace Microsoft.Phone.Controls
         /// <summary>The phone leaves the app (Start, a call): the page is navigated from, to an external address.</summary>
         public void LeaveApp()
         {
-            LeaveCurrent(External, NavigationMode.New);
+            LeaveCurrent(External);
         }
 
         /// <summary>The user comes back: the page is navigated to again.</summary>
@@ -160,7 +155,7 @@ namespace Microsoft.Phone.Controls
         {
             var page = Content as PhoneApplicationPage;
             if (page == null) return;
-            var args = new NavigationEventArgs(page, new Uri(page.Path, UriKind.Relative), NavigationMode.Back);
+            var args = new NavigationEventArgs(page, new Uri(page.Path, UriKind.Relative));
             if (Navigated != null) Navigated(this, args);
             page.NavigatedTo(args);
         }
@@ -170,9 +165,9 @@ namespace Microsoft.Phone.Controls
             if (!CanGoBack) throw new InvalidOperationException("There is no page to go back to.");
             var previous = _backStack.Peek();
             var uri = new Uri(previous.Path, UriKind.Relative);
-            if (!LeaveCurrent(uri, NavigationMode.Back)) return;
+            if (!LeaveCurrent(uri)) return;
             _backStack.Pop();
-            Enter(previous, uri, NavigationMode.Back);
+            Enter(previous, uri);
         }
 
         /// <summary>
@@ -239,7 +234,6 @@ namespace Microsoft.Phone.Controls
             return new PivotItem { Content = content, DataContext = item };
         }
 
-        public object Title { get; set; }
         public ItemContainerGenerator ItemContainerGenerator { get { return new ItemContainerGenerator(this); } }
     }
 
@@ -296,7 +290,7 @@ namespace Microsoft.Phone.Controls
                 try { SetValue(SourceProperty, uri); }
                 finally { _navigating = false; }
                 PhoneLog.Print(this, "web browser " + (Name ?? "") + " shows " + uri.OriginalString);
-                if (Navigated != null) Navigated(this, new NavigationEventArgs(null, uri, NavigationMode.New));
+                if (Navigated != null) Navigated(this, new NavigationEventArgs(null, uri));
             });
         }
     }
@@ -445,7 +439,6 @@ namespace Microsoft.Phone.Shell
         public static readonly DependencyProperty IsVisibleProperty =
             DependencyProperty.RegisterAttached("IsVisible", typeof(bool), typeof(SystemTray), null);
         public static void SetIsVisible(DependencyObject element, bool value) { element.SetValue(IsVisibleProperty, value); }
-        public static bool GetIsVisible(DependencyObject element) { return (bool)element.GetValue(IsVisibleProperty); }
     }
 }
 

@@ -30,6 +30,19 @@ namespace WindowsPhone.StandIn
             if (Printed != null) Printed(line);
         }
     }
+
+    public static class AppFiles
+    {
+        /// <summary>True for an address of the app's own (relative) whose file the app does not hold.</summary>
+        public static bool IsMissing(Uri uri)
+        {
+            if (uri.IsAbsoluteUri && !uri.OriginalString.StartsWith("/")) return false;
+            var resource = System.Windows.Application.GetResourceStream(uri);
+            if (resource == null) return true;
+            resource.Stream.Dispose();
+            return false;
+        }
+    }
 }
 
 namespace System.Windows
@@ -69,8 +82,6 @@ namespace System.Windows
         /// <summary>Messages shown so far, as "header: text".</summary>
         public static readonly List<string> Shown = new List<string>();
 
-        public static MessageBoxResult Show(string messageBoxText) { return Show(messageBoxText, "", MessageBoxButton.OK); }
-
         /// <summary>Prints the box; the user presses OK.</summary>
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {
@@ -85,6 +96,8 @@ namespace System.Windows
         private static Deployment _current = new Deployment();
         public static Deployment Current { get { return _current; } }
         public Dispatcher Dispatcher { get; private set; }
+        /// <summary>XNA's FrameworkDispatcher.Update has run in this app.</summary>
+        internal bool XnaUpdated;
 
         private Deployment() { Dispatcher = new Dispatcher(); }
 
@@ -97,19 +110,7 @@ namespace System.Windows
         public bool Contains(object key) { return ContainsKey(key); }
     }
 
-    public class Setter
-    {
-        public string Property { get; set; }
-        public object Value { get; set; }
-    }
-
-    [ContentProperty("Setters")]
-    public class Style
-    {
-        public Style() { Setters = new List<Setter>(); }
-        public Type TargetType { get; set; }
-        public List<Setter> Setters { get; private set; }
-    }
+    public class Style { }
 
     /// <summary>Keeps its XAML; LoadContent builds a new copy each time.</summary>
     public class DataTemplate
@@ -123,9 +124,11 @@ namespace System.Windows
         }
     }
 
+    [ContentProperty("Storyboard")]
     public class VisualState
     {
         public string Name { get; set; }
+        public Media.Animation.Storyboard Storyboard { get; set; }
     }
 
     [ContentProperty("States")]
@@ -151,7 +154,8 @@ namespace System.Windows
 
         /// <summary>
         /// Finds the state in the groups of the control or of its template root (the first child
-        /// that holds groups) and records it as its group's current state.
+        /// that holds groups), records it as its group's current state and applies its storyboard
+        /// to the elements it names.
         /// </summary>
         public static bool GoToState(Control control, string stateName, bool useTransitions)
         {
@@ -162,7 +166,10 @@ namespace System.Windows
                 foreach (VisualStateGroup group in groups)
                 {
                     var state = group.States.FirstOrDefault(s => s.Name == stateName);
-                    if (state != null) { group.CurrentState = state; return true; }
+                    if (state == null) continue;
+                    group.CurrentState = state;
+                    if (state.Storyboard != null) state.Storyboard.Begin(element);
+                    return true;
                 }
             }
             return false;
@@ -176,8 +183,6 @@ namespace System.Windows
 
         public Visibility Visibility { get { return (Visibility)GetValue(VisibilityProperty); } set { SetValue(VisibilityProperty, value); } }
 
-        public event EventHandler<System.Windows.Input.ManipulationStartedEventArgs> ManipulationStarted;
-        public event EventHandler<System.Windows.Input.ManipulationCompletedEventArgs> ManipulationCompleted;
         public event EventHandler<System.Windows.Input.GestureEventArgs> Tap;
 
         /// <summary>A finger tap: Tap bubbles up from this element through its parents; a button also clicks.</summary>
@@ -359,9 +364,8 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(IO.Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public StreamResourceInfo(IO.Stream stream, string contentType) { Stream = stream; }
         public IO.Stream Stream { get; private set; }
-        public string ContentType { get; private set; }
     }
 }
 

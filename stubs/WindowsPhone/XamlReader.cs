@@ -29,7 +29,7 @@ namespace System.Windows.Markup
         public static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
         private static readonly string[] PresentationNamespaces =
-            { "System.Windows", "System.Windows.Controls", "System.Windows.Media", "System.Windows.Media.Imaging", "System.Windows.Data" };
+            { "System.Windows", "System.Windows.Controls", "System.Windows.Media", "System.Windows.Media.Animation", "System.Windows.Media.Imaging", "System.Windows.Data" };
         private static readonly Dictionary<Tuple<XName, Assembly>, Type> TypeCache = new Dictionary<Tuple<XName, Assembly>, Type>();
 
         private class Context
@@ -354,7 +354,6 @@ namespace System.Windows.Markup
             if (text == null)
             {
                 if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(underlying) && !underlying.IsEnum) return Convert.ChangeType(value, underlying, CultureInfo.InvariantCulture);
-                if (underlying == typeof(Visibility) && value is bool) return (bool)value ? Visibility.Visible : Visibility.Collapsed;
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             if (underlying.IsEnum) return Enum.Parse(underlying, text, true);

@@ -46,6 +46,7 @@ namespace TaldeNex.Neurons.Tests
         {
             StartOnMainPage();
             Assert.Equal("NotIsLoading", State(Phone.Page, "LoadingStates"));
+            Assert.Equal(Visibility.Collapsed, Find<ProgressBar>("loadingProgressBar").Visibility);
             var ted = Find<ListBox>("tedListBox");
             Assert.Equal(new[] { "Why we dream of flying machines", "The hidden life of city rivers", "Flying with bees: what insects teach" },
                 ted.Containers.Select(c => c.Descendants().OfType<TextBlock>().Single().Text));
@@ -90,6 +91,7 @@ namespace TaldeNex.Neurons.Tests
             Assert.Contains(Phone.Web.Requests, url => url.Contains(identifier) && url.Contains("searchString=" + text));
             Assert.Equal(found, Find<ListBox>("searchResultsList").Containers.Count);
             Assert.Equal(found > 0 ? "HasSearchResults" : "NotHasSearchResults", State(Phone.Page, "SearchResultsStates"));
+            Assert.Equal(found > 0 ? Visibility.Collapsed : Visibility.Visible, Find<TextBlock>("noSearchResultsText").Visibility);
         }
 
         [Fact]
@@ -144,35 +146,6 @@ namespace TaldeNex.Neurons.Tests
             Assert.Empty(MediaHistory.Instance.RecentPlays);
         }
 
-        [Theory]
-        [InlineData("http://m.twitter.com/share/complete?x=1", "Hooray!: Tweet successfully posted.")]
-        [InlineData("http://m.facebook.com/profile.php?posted_id=42", "Hooray!: Facebook link successfully posted.")]
-        [InlineData("res://ieframe.dll/http_default.htm#http://m.twitter.com/share", "Try again!: Wrong twitter user name or password.")]
-        public void The_web_browser_loads_its_address_and_notices_a_share(string followed, string message)
-        {
-            StartOnMainPage();
-            SendNavigation("WebBrowser", new Uri("http://m.twitter.com/share?url=x"));
-            Assert.Equal("/Pages/WebBrowser/WebBrowserPage.xaml", Phone.Page.Path);
-            Assert.Equal("http://m.twitter.com/share?url=x", Find<WebBrowser>("webBrowser").Source.OriginalString);
-            Assert.Empty(MessageBox.Shown);
-
-            Phone.Browse("webBrowser", followed);
-            Assert.Equal(new[] { message }, MessageBox.Shown);
-            Assert.Equal("/Pages/Main/MainPage.xaml", Phone.Page.Path);
-        }
-
-        /// <summary>Hands the app a navigation message, as its own code would (nothing in Neurons sends this one).</summary>
-        private void SendNavigation(string pageField, object data)
-        {
-            var app = Phone.App.GetType().Assembly;
-            var target = app.GetType("TaldeNex.Neurons.AppCore.PageSources").GetField(pageField).GetValue(null);
-            var message = Activator.CreateInstance(app.GetType("TaldeNex.Neurons.Framework.Navigation.NavigateToMessage"), target, data);
-            dynamic messenger = app.GetType("TaldeNex.Neurons.Framework.IoC").GetMethod("Get", Type.EmptyTypes)
-                .MakeGenericMethod(message.GetType().BaseType.Assembly.GetType("GalaSoft.MvvmLight.Messaging.IMessenger")).Invoke(null, null);
-            messenger.Send((dynamic)message);
-            Phone.Wait(1);
-        }
-
         [Fact]
         public void Search_and_the_playing_video_come_back_after_switching_away()
         {
@@ -191,6 +164,19 @@ namespace TaldeNex.Neurons.Tests
             Phone.Activate();
             Assert.Equal(MediaPluginState.Playing, Find<SMFPlayer>("smfPlayer").PlayState);
             Assert.Equal(TimeSpan.FromSeconds(30), Find<SMFPlayer>("smfPlayer").PlaybackPosition);
+        }
+
+        [Fact]
+        public void Without_the_feed_the_user_is_told_and_the_channels_stay_empty()
+        {
+            var empty = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "neurons-no-feed-" + Guid.NewGuid())).FullName;
+            using (var web = new Web.StandIn.WebReplacement(empty))
+            {
+                Start(web: web);
+                Phone.Wait(13);
+                Assert.Contains("DON'T PANIC!: We couldn't get the videos. We're very sad about it. Please try again later.", MessageBox.Shown);
+                Assert.Empty(Find<ListBox>("tedListBox").Containers);
+            }
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using System.Linq;
 using PhoneHost;
+using Web.StandIn;
 using Xunit;
 
 namespace TaldeNex.Neurons.Tests
@@ -11,9 +11,9 @@ namespace TaldeNex.Neurons.Tests
     {
         protected Phone Phone;
 
-        protected Phone Start(string launchQuery = null)
+        protected Phone Start(string launchQuery = null, WebReplacement web = null)
         {
-            Phone = new Phone("neurons", launchQuery, Path.Combine(Path.GetTempPath(), "neurons-test-" + Guid.NewGuid()));
+            Phone = new Phone("neurons", launchQuery, Path.Combine(Path.GetTempPath(), "neurons-test-" + Guid.NewGuid()), web);
             Phone.Start();
             return Phone;
         }
@@ -28,11 +28,6 @@ namespace TaldeNex.Neurons.Tests
         }
 
         protected T Find<T>(string name) { return (T)Phone.Find(name); }
-
-        protected void AssertPrinted(string text)
-        {
-            Assert.Contains(Phone.Printed, line => line.Contains(text));
-        }
 
         public void Dispose()
         {

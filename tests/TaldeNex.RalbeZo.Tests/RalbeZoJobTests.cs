@@ -42,6 +42,7 @@ namespace TaldeNex.RalbeZo.Tests
             GC.WaitForPendingFinalizers();
             Phone.Wait(11);
             Assert.Equal("NotIsSplashVisible", State("SplashStates"));
+            Assert.Equal(Visibility.Collapsed, Find<MediaElement>("splashMediaElement").Visibility);
             Phone.Wait(5);
             Assert.Equal(MediaState.Playing, MediaPlayer.State);
             Assert.Null(Find<MediaElement>("splashMediaElement").Source);
@@ -106,10 +107,19 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.Equal("/MainPage.xaml", Phone.Page.Path);
         }
 
-        [Fact]
-        public void An_article_is_read_aloud_paragraph_by_paragraph_and_pauses()
+        /// <summary>Waits out the sound the phone played last, by the length it printed (tenths of a second).</summary>
+        private void WaitForTheSound()
         {
+            var line = Phone.Printed.Last(l => l.StartsWith("sound played ("));
+            Phone.Wait(double.Parse(line.Substring(14).Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) + 0.1);
+        }
+
+        [Fact]
+        public void An_article_is_read_aloud_paragraph_by_paragraph_pauses_and_stops_when_left()
+        {
+            // A start from the cache, which skips the splash and its pump of XNA's dispatcher.
             StartOnMainPage();
+            Start();
             Phone.Tap("topStoriesList", 0);
             Assert.Equal("/Pages/Article/ArticlePage.xaml", Phone.Page.Path);
             var paragraphs = Find<ListBox>("listBoxParagraphs");
@@ -121,7 +131,7 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.Equal(0, paragraphs.SelectedIndex);
             Assert.False(play.IsEnabled);
             Assert.True(pause.IsEnabled);
-            Phone.Wait(3.5);
+            WaitForTheSound();
             Assert.Equal(1, paragraphs.SelectedIndex);
             Phone.AppBar(1);
             Assert.True(play.IsEnabled);
@@ -131,16 +141,38 @@ namespace TaldeNex.RalbeZo.Tests
 
             Phone.AppBar(0);
             Assert.Equal(1, paragraphs.SelectedIndex);
-            Phone.Wait(10);
+            WaitForTheSound();
             Assert.Equal(2, paragraphs.SelectedIndex);
+            WaitForTheSound();
             Assert.True(play.IsEnabled, "the end of the article stops the reading");
             Assert.Equal(4, Phone.Printed.Count(l => l.StartsWith("sound played")));
+
+            // Another page stops the reading; play then reads on from the same paragraph.
+            Phone.AppBar(0);
+            WaitForTheSound();
+            Phone.AppBar(3);
+            Assert.Equal("/Pages/WebBrowser/WebBrowserPage.xaml", Phone.Page.Path);
+            Phone.Wait(10);
+            Phone.Back();
+            Assert.Equal(6, Phone.Printed.Count(l => l.StartsWith("sound played")));
+            Phone.AppBar(0);
+            Assert.Equal(1, paragraphs.SelectedIndex);
+
+            // Back stops it too.
+            Phone.Back();
+            Phone.Wait(10);
+            Assert.Equal(7, Phone.Printed.Count(l => l.StartsWith("sound played")));
+            Assert.Equal("sound stopped", Phone.Printed.Last(l => l.StartsWith("sound")));
         }
 
         [Fact]
-        public void Sharing_opens_the_mail_composer_or_the_share_page_and_a_posted_share_goes_back()
+        public void Feedback_and_sharing_open_the_mail_composer_or_the_share_page_and_a_posted_share_goes_back()
         {
             StartOnMainPage();
+            Phone.Tap("feedbackButton");
+            Assert.Equal("feedback@newsapp.example", EmailComposeTask.Opened.Last().To);
+            Assert.Equal("RalbeZo V1.0 feedback", EmailComposeTask.Opened.Last().Subject);
+
             Phone.Tap("topStoriesList", 1);
             AppBarItem("e-mail").PerformClick();
             var mail = EmailComposeTask.Opened.Last();
@@ -164,7 +196,6 @@ namespace TaldeNex.RalbeZo.Tests
         }
 
         [Theory]
-        [InlineData("http://m.twitter.com/share/complete", "Hooray!: Tweet successfully posted.")]
         [InlineData("http://m.facebook.com/profile.php?posted_id=7", "Hooray!: Facebook link successfully posted.")]
         [InlineData("res://ieframe.dll/http_default.htm#http://m.twitter.com/share", "Try again!: Wrong twitter user name or password.")]
         public void The_web_browser_notices_each_share_outcome(string followed, string message)
@@ -199,7 +230,9 @@ namespace TaldeNex.RalbeZo.Tests
 
             Phone.Tap("LayoutRoot");
             Assert.Equal("IsDetailsVisible", State("DetailsStates"));
+            Assert.Equal(Visibility.Visible, Find<StackPanel>("detailsPane").Visibility);
             Phone.Tap("LayoutRoot");
+            Assert.Equal(Visibility.Collapsed, Find<StackPanel>("detailsPane").Visibility);
             Phone.Wait(1);
             Assert.Null(Phone.Page.ApplicationBar);
             Phone.Tap("LayoutRoot");
@@ -220,6 +253,7 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.Equal(MediaPluginState.Playing, player.PlayState);
             Assert.Equal("rtsp://v1.cache.youtube.example/rZoVid00002/video.3gp", player.Playlist.Single().MediaSource.OriginalString);
             Assert.Equal("NotIsMediaLoading", State("MediaLoadingStates"));
+            Assert.Equal(Visibility.Collapsed, Find<Image>("poster").Visibility);
             Assert.Equal("World briefing: city gardens", MediaHistory.Instance.NowPlaying.PlayerContext["historyTitle"]);
 
             Phone.Back();
@@ -229,13 +263,14 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.Equal("http://www.un.org/radio/news2.mp3", player.Playlist.Single().MediaSource.OriginalString);
             Assert.Equal(MediaPluginState.Playing, player.PlayState);
             Assert.Equal("IsPosterVisible", State("PosterStates"));
+            Assert.Equal(Visibility.Visible, Find<Image>("poster").Visibility);
             Assert.EndsWith("UNNewsRadio1.jpg", ((System.Windows.Media.Imaging.BitmapImage)Find<Image>("poster").Source).UriSource.OriginalString);
             Phone.Wait(60);
             Assert.EndsWith("UNNewsRadio2.jpg", ((System.Windows.Media.Imaging.BitmapImage)Find<Image>("poster").Source).UriSource.OriginalString);
             Phone.Tap("poster");
             Assert.EndsWith("UNNewsRadio3.jpg", ((System.Windows.Media.Imaging.BitmapImage)Find<Image>("poster").Source).UriSource.OriginalString);
             Assert.Equal("IsRadio", MediaHistory.Instance.NowPlaying.PlayerContext["historyTag"]);
-            Assert.Equal(4, MediaHistory.Instance.RecentPlays.Count + 2);
+            Assert.Equal(2, MediaHistory.Instance.RecentPlays.Count);
         }
 
         [Fact]

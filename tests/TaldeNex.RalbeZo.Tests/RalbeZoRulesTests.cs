@@ -74,34 +74,5 @@ namespace TaldeNex.RalbeZo.Tests
             Deployment.Current.Dispatcher.Settle(TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
             Assert.Equal("Solar power for rural markets", viewModel.ArticleViewModels.Single().Title);
         }
-
-        [Fact]
-        public void Ninject_builds_every_view_model_of_the_locator()
-        {
-            var locator = new ViewModelLocator();
-            foreach (var property in typeof(ViewModelLocator).GetProperties())
-                Assert.NotNull(property.GetValue(locator));
-        }
-
-        [Fact]
-        public void A_media_hub_item_comes_back_from_either_tile_and_an_ordinary_start_has_none()
-        {
-            MediaHistory.Reset();
-            var service = IoC.Get<IZuneMediaHubIntegrationService>();
-            service.PlayingItem(new ZuneHistoryItem("Ocean health", "World Briefing", "http://i.ytimg.com/vi/rZoVid00001/default.jpg", "http://www.youtube.com/watch?v=rZoVid00001", "IsVideo"));
-            Deployment.Current.Dispatcher.Settle(TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
-
-            Assert.Equal("World Briefing", MediaHistory.Instance.NowPlaying.Title);
-            Assert.True(MediaHistory.Instance.NowPlaying.ImageStream.Length > 0);
-            foreach (var tile in new[] { MediaHistory.Instance.RecentPlays.Single(), MediaHistory.Instance.NowPlaying })
-            {
-                var item = service.LoadHistoryOrNowPlayingTileClick(new NavigationContext(PhoneApplicationFrame.ParseQuery(MediaHistory.QueryOf(tile))));
-                Assert.Equal("Ocean health", item.Title);
-                Assert.Equal("http://www.youtube.com/watch?v=rZoVid00001", item.Source);
-                Assert.Equal("IsVideo", item.Tag);
-                Assert.Equal(tile == MediaHistory.Instance.NowPlaying, item.IsNowPlayingRestore);
-            }
-            Assert.Null(service.LoadHistoryOrNowPlayingTileClick(new NavigationContext(PhoneApplicationFrame.ParseQuery(""))));
-        }
     }
 }

@@ -26,7 +26,7 @@ namespace TaldeNex.Neurons.Framework
         /// Posted to the UI thread and returns before the box appears, so the caller cannot get the
         /// result and may call from any thread.
         /// </summary>
-        public void ShowMessageBox(string Text, string Header, MessageBoxButton Buttons = MessageBoxButton.OK)
+        public void ShowMessageBox(string Text, string Header, MessageBoxButton Buttons)
         {
             DispatcherHelper.BeginInvokeOnUIThread(() => MessageBox.Show(Text, Header, Buttons));
         }

@@ -64,16 +64,7 @@ namespace TaldeNex.Neurons.Services
 
         private void OnFeedArrived(Stream response)
         {
-            RssRootItem root;
-            try
-            {
-                root = DeserializeStreamToBusinessObject(response.ReadToEnd());
-            }
-            catch (Exception)
-            {
-                OnFeedFailed();
-                return;
-            }
+            var root = DeserializeStreamToBusinessObject(response.ReadToEnd());
             lock (mutex)
             {
                 _rootItem = root;

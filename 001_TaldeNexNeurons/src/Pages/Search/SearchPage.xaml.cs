@@ -62,7 +62,7 @@ namespace TaldeNex.Neurons.Pages.Search
             if (vm != null)
             {
                 // A TwoWay TextBox binding only updates its source when focus is lost, so
-                // SearchText is pushed now or the search would use stale text.
+                // SearchString is pushed now or the search would use stale text.
                 searchTextBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
                 // Moving focus to the page takes it off the text box and closes the on-screen
                 // keyboard.

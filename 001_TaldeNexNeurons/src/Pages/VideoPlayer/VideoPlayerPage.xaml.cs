@@ -23,7 +23,7 @@ namespace TaldeNex.Neurons.Pages.VideoPlayer
                 PhoneApplicationService.Current.State["VideoPlayerViewModel.CurrentPlaybackPosition"] = smfPlayer.PlaybackPosition);
         }
 
-        private void SmfPlayer_PlayStateChanged(object sender, CustomEventArgs<MediaPluginState> e)
+        private void smfPlayer_PlayStateChanged(object sender, CustomEventArgs<MediaPluginState> e)
         {
             DataContext.As<VideoPlayerViewModel>().PlayStateChangedCommand.Execute(e);
         }

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Navigation;
 using GalaSoft.MvvmLight.Command;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Ninject;
 using TaldeNex.Neurons.Framework;
@@ -67,6 +69,15 @@ namespace TaldeNex.RalbeZo.Pages.Article
             get { return new RelayCommand(Stop); }
         }
 
+        /// <summary>
+        /// Leaving the page (Back, another page, switching away) stops the reading; Play reads on
+        /// from the paragraph where it stopped.
+        /// </summary>
+        public override void OnNavigatedFrom(NavigationEventArgs navigationEventArgs)
+        {
+            Stop();
+        }
+
         private void SpeakCurrentParagraph()
         {
             var paragraphs = RealData.Paragraphs;
@@ -98,6 +109,8 @@ namespace TaldeNex.RalbeZo.Pages.Article
                 return;
             }
             MessengerInstance.Send(new ArticleFocusOnParagraphMessage(paragraph));
+            // XNA's sounds play only once its dispatcher has been pumped, which a start from the cache skips.
+            FrameworkDispatcher.Update();
             _playing = sound.CreateInstance();
             _playing.Play();
             DispatcherTimerHelper.On(sound.Duration, () =>

@@ -97,12 +97,12 @@ namespace TaldeNex.RalbeZo.Pages.Video
             get { return ObjectHelper.As<VideoAndRadioViewModel>(ViewModel); }
         }
 
-        private void SmfPlayer_PlayStateChanged(object sender, CustomEventArgs<Microsoft.SilverlightMediaFramework.Plugins.Primitives.MediaPluginState> e)
+        private void smfPlayer_PlayStateChanged(object sender, CustomEventArgs<Microsoft.SilverlightMediaFramework.Plugins.Primitives.MediaPluginState> e)
         {
             VM.PlayStateChangedCommand.Execute(e);
         }
 
-        private void SmfPlayer_MediaEnded(object sender, EventArgs e)
+        private void smfPlayer_MediaEnded(object sender, EventArgs e)
         {
             VM.MediaEnded.Execute(null);
         }

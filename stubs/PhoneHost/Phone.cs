@@ -8,9 +8,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
+using System.Xml;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
@@ -32,8 +34,12 @@ namespace PhoneHost
         private readonly string _launchQuery;
         private readonly TextWriter _output;
         private readonly bool _ownsWeb;
+        private AppLoadContext _context;
         private Assembly _assembly;
         private PhoneApplicationService _service;
+        /// <summary>What the phone keeps of a tombstoned app, serialized: its State, then each page's address and State.</summary>
+        private Dictionary<string, KeyValuePair<string, string>> _keptState;
+        private List<KeyValuePair<Uri, Dictionary<string, KeyValuePair<string, string>>>> _keptPages;
 
         public Phone(string app, string launchQuery = null, string storage = null, WebReplacement web = null, TextWriter output = null)
         {
@@ -65,25 +71,35 @@ namespace PhoneHost
         public void Start()
         {
             Printed = new List<string>();
-            Deployment.Reset();
             MessageBox.Shown.Clear();
             Microsoft.Devices.MediaHistory.Reset();
             PhoneLog.Printed -= OnPrinted;
             PhoneLog.Printed += OnPrinted;
             System.IO.IsolatedStorage.IsolatedStorageSettings.Folder = Storage;
             Web.UseAsProxy();
-            Dispatcher.UnhandledException += OnUnhandled;
-            IsRunning = true;
-            var context = new AppLoadContext(_assemblyName);
-            _assembly = context.LoadFromAssemblyName(new AssemblyName(_assemblyName));
-            Guard(() =>
+            _keptPages = null;
+            Load(() =>
             {
-                App = (Application)Activator.CreateInstance(_assembly.GetType(_assemblyName + ".App", true));
-                _service = PhoneApplicationService.Current;
                 _service.RaiseLaunching();
                 var manifest = XDocument.Parse(ReadResource("Properties/WMAppManifest.xml"));
                 var page = manifest.Descendants("DefaultTask").First().Attribute("NavigationPage").Value;
                 Frame.Navigate(new Uri("/" + page.TrimStart('/') + (string.IsNullOrEmpty(_launchQuery) ? "" : "?" + _launchQuery), UriKind.Relative));
+            });
+        }
+
+        /// <summary>A new instance of the app, in a load context of its own: its Application, then what the phone does next.</summary>
+        private void Load(Action then)
+        {
+            Deployment.Reset();
+            Dispatcher.UnhandledException += OnUnhandled;
+            IsRunning = true;
+            _context = new AppLoadContext(_assemblyName);
+            _assembly = _context.LoadFromAssemblyName(new AssemblyName(_assemblyName));
+            Guard(() =>
+            {
+                App = (Application)Activator.CreateInstance(_assembly.GetType(_assemblyName + ".App", true));
+                _service = PhoneApplicationService.Current;
+                then();
             });
             Settle();
         }
@@ -142,6 +158,7 @@ namespace PhoneHost
                 case "browse": Browse(words[1], words[2]); return true;
                 case "deactivate": Deactivate(); return true;
                 case "activate": Activate(); return true;
+                case "tombstone": Tombstone(); return true;
                 default: return false;
             }
         }
@@ -226,8 +243,30 @@ namespace PhoneHost
             Settle();
         }
 
+        /// <summary>
+        /// Switches away, then the phone ends the instance (no Closing), keeping its State and each
+        /// page's address and State, serialized as the phone keeps them.
+        /// </summary>
+        public void Tombstone()
+        {
+            Deactivate();
+            Guard(() =>
+            {
+                _keptState = Keep(_service.State);
+                _keptPages = Frame.Journal().Select(p => new KeyValuePair<Uri, Dictionary<string, KeyValuePair<string, string>>>(p.Key, Keep(p.Value))).ToList();
+                App.RaiseExit();
+                IsRunning = false;
+                Print("app tombstoned");
+            });
+        }
+
+        /// <summary>
+        /// Back to the app: the same instance, or after a tombstone a new one that gets its State,
+        /// Activated, and the top page's address with that page's State.
+        /// </summary>
         public void Activate()
         {
+            if (_keptPages != null) { Reactivate(); return; }
             Guard(() =>
             {
                 Print("app activated");
@@ -235,6 +274,45 @@ namespace PhoneHost
                 Frame.ReturnToApp();
             });
             Settle();
+        }
+
+        private void Reactivate()
+        {
+            var pages = _keptPages;
+            _keptPages = null;
+            Load(() =>
+            {
+                foreach (var pair in Bring(_keptState)) _service.State[pair.Key] = pair.Value;
+                Print("app activated");
+                _service.RaiseActivated(false);
+                Frame.Restore(pages.Select(p => new KeyValuePair<Uri, IDictionary<string, object>>(p.Key, Bring(p.Value))).ToList());
+            });
+        }
+
+        /// <summary>Each value serialized as the phone does it (DataContractSerializer), with its type's name.</summary>
+        private static Dictionary<string, KeyValuePair<string, string>> Keep(IDictionary<string, object> values)
+        {
+            return values.ToDictionary(p => p.Key, p =>
+            {
+                if (p.Value == null) return new KeyValuePair<string, string>(null, null);
+                var text = new StringWriter();
+                using (var writer = XmlWriter.Create(text)) new DataContractSerializer(p.Value.GetType()).WriteObject(writer, p.Value);
+                return new KeyValuePair<string, string>(p.Value.GetType().AssemblyQualifiedName, text.ToString());
+            });
+        }
+
+        /// <summary>The kept values read back, with the types of the new instance.</summary>
+        private IDictionary<string, object> Bring(Dictionary<string, KeyValuePair<string, string>> kept)
+        {
+            var values = new Dictionary<string, object>();
+            foreach (var pair in kept)
+            {
+                if (pair.Value.Key == null) { values[pair.Key] = null; continue; }
+                var type = System.Type.GetType(pair.Value.Key, name => _context.LoadFromAssemblyName(name), null, true);
+                using (var reader = XmlReader.Create(new StringReader(pair.Value.Value)))
+                    values[pair.Key] = new DataContractSerializer(type).ReadObject(reader);
+            }
+            return values;
         }
 
         /// <summary>Prints what a person would see: the page, its named elements, states and app bar.</summary>

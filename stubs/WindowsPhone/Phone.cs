@@ -50,12 +50,14 @@ namespace Microsoft.Phone.Controls
         }
 
         public NavigationContext NavigationContext { get; internal set; }
-        public IDictionary<string, object> State { get; private set; }
+        public IDictionary<string, object> State { get; internal set; }
         public IApplicationBar ApplicationBar { get; set; }
         public SupportedPageOrientation SupportedOrientations { get; set; }
         public PageOrientation Orientation { get; set; }
         /// <summary>The path it was navigated to.</summary>
         public string Path { get; internal set; }
+        /// <summary>The address it was navigated to, with its query string.</summary>
+        internal Uri Source;
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
         protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
@@ -72,11 +74,19 @@ namespace Microsoft.Phone.Controls
     /// <summary>
     /// Navigates by XAML path: finds the page's XAML in the app assembly, creates its x:Class,
     /// gives it the query string, calls the page overrides, raises the events, then Loaded.
-    /// Keeps a back stack of page instances.
+    /// Keeps a back stack of page instances, or after a tombstone of their addresses and State.
     /// </summary>
     public class PhoneApplicationFrame : ContentControl
     {
-        private readonly Stack<PhoneApplicationPage> _backStack = new Stack<PhoneApplicationPage>();
+        /// <summary>A page on the back stack: its instance, or after a tombstone its address and State.</summary>
+        private class Entry
+        {
+            public PhoneApplicationPage Page;
+            public Uri Source;
+            public IDictionary<string, object> State;
+        }
+
+        private readonly Stack<Entry> _backStack = new Stack<Entry>();
 
         public event NavigatedEventHandler Navigated;
         public event NavigatingCancelEventHandler Navigating;
@@ -91,34 +101,63 @@ namespace Microsoft.Phone.Controls
             return true;
         }
 
-        private void NavigateNow(Uri source)
+        private void NavigateNow(Uri source, IDictionary<string, object> state = null)
         {
-            var text = source.OriginalString;
-            var path = text.Split('?')[0];
-            var query = text.Contains("?") ? text.Substring(text.IndexOf('?') + 1) : "";
             PhoneApplicationPage page;
             try
             {
-                var assembly = Application.Current.GetType().Assembly;
-                var xaml = XamlReader.ReadEmbedded(assembly, path.TrimStart('/'));
-                var className = System.Xml.Linq.XDocument.Parse(xaml).Root.Attribute(XamlReader.X + "Class").Value;
-                page = (PhoneApplicationPage)Activator.CreateInstance(assembly.GetType(className, true));
+                page = CreatePage(source, state);
             }
             catch (Exception ex)
             {
                 if (ex is TargetInvocationException && ex.InnerException != null && !(ex.InnerException is FileNotFoundException)) throw ex.InnerException;
                 var failed = new NavigationFailedEventArgs(source, ex);
-                PhoneLog.Print("navigation failed " + text);
+                PhoneLog.Print("navigation failed " + source.OriginalString);
                 if (NavigationFailed != null) NavigationFailed(this, failed);
-                if (!failed.Handled) throw new InvalidOperationException("Navigation to " + text + " failed.", ex);
+                if (!failed.Handled) throw new InvalidOperationException("Navigation to " + source.OriginalString + " failed.", ex);
                 return;
             }
-            page.Path = path;
-            page.NavigationContext = new NavigationContext(ParseQuery(query));
             var current = Content as PhoneApplicationPage;
             if (!LeaveCurrent(source)) return;
-            if (current != null) _backStack.Push(current);
+            if (current != null) _backStack.Push(new Entry { Page = current, Source = current.Source });
             Enter(page, source);
+        }
+
+        /// <summary>The page at the address, with its query string and, when kept, its State.</summary>
+        private static PhoneApplicationPage CreatePage(Uri source, IDictionary<string, object> state)
+        {
+            var text = source.OriginalString;
+            var path = text.Split('?')[0];
+            var query = text.Contains("?") ? text.Substring(text.IndexOf('?') + 1) : "";
+            var assembly = Application.Current.GetType().Assembly;
+            var xaml = XamlReader.ReadEmbedded(assembly, path.TrimStart('/'));
+            var className = System.Xml.Linq.XDocument.Parse(xaml).Root.Attribute(XamlReader.X + "Class").Value;
+            var page = (PhoneApplicationPage)Activator.CreateInstance(assembly.GetType(className, true));
+            page.Path = path;
+            page.Source = source;
+            page.NavigationContext = new NavigationContext(ParseQuery(query));
+            if (state != null) page.State = state;
+            return page;
+        }
+
+        /// <summary>The back stack, oldest first, then the page shown: each address with its page's State.</summary>
+        public List<KeyValuePair<Uri, IDictionary<string, object>>> Journal()
+        {
+            var pages = _backStack.Reverse().Select(e => new KeyValuePair<Uri, IDictionary<string, object>>(e.Source, e.Page != null ? e.Page.State : e.State)).ToList();
+            var current = Content as PhoneApplicationPage;
+            if (current != null) pages.Add(new KeyValuePair<Uri, IDictionary<string, object>>(current.Source, current.State));
+            return pages;
+        }
+
+        /// <summary>
+        /// After a tombstone: the kept addresses go on the back stack, and the top one is
+        /// navigated to with its State; a page gone back to is created again with its own.
+        /// </summary>
+        public void Restore(List<KeyValuePair<Uri, IDictionary<string, object>>> journal)
+        {
+            foreach (var entry in journal.Take(journal.Count - 1)) _backStack.Push(new Entry { Source = entry.Key, State = entry.Value });
+            var top = journal.Last();
+            Dispatcher.BeginInvoke(() => NavigateNow(top.Key, top.Value));
         }
 
         private bool LeaveCurrent(Uri target)
@@ -164,10 +203,10 @@ namespace Microsoft.Phone.Controls
         {
             if (!CanGoBack) throw new InvalidOperationException("There is no page to go back to.");
             var previous = _backStack.Peek();
-            var uri = new Uri(previous.Path, UriKind.Relative);
+            var uri = new Uri(previous.Source.OriginalString.Split('?')[0], UriKind.Relative);
             if (!LeaveCurrent(uri)) return;
             _backStack.Pop();
-            Enter(previous, uri);
+            Enter(previous.Page ?? CreatePage(previous.Source, previous.State), uri);
         }
 
         /// <summary>

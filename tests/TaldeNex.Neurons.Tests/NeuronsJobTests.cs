@@ -147,23 +147,28 @@ namespace TaldeNex.Neurons.Tests
         }
 
         [Fact]
-        public void Search_and_the_playing_video_come_back_after_switching_away()
+        public void Search_and_the_playing_video_come_back_after_the_phone_ends_the_app()
         {
             StartOnMainPage();
             Phone.Tap("tedSearchButton");
             Phone.Wait(1);
             Phone.Type("searchTextBox", "flying", true);
-            Phone.Deactivate();
+            Phone.Tombstone();
             Phone.Activate();
             Assert.Equal("flying", Find<TextBox>("searchTextBox").Text);
             Assert.Equal(2, Find<ListBox>("searchResultsList").Containers.Count);
+            Assert.Equal(Visibility.Collapsed, Find<TextBlock>("noSearchResultsText").Visibility);
 
             Phone.Tap("searchResultsList", 0);
             Phone.Wait(30);
-            Phone.Deactivate();
+            Phone.Tombstone();
             Phone.Activate();
             Assert.Equal(MediaPluginState.Playing, Find<SMFPlayer>("smfPlayer").PlayState);
+            Assert.Equal("Why we dream of flying machines", Find<SMFPlayer>("smfPlayer").Playlist.Single().Title);
             Assert.Equal(TimeSpan.FromSeconds(30), Find<SMFPlayer>("smfPlayer").PlaybackPosition);
+            Phone.Back();
+            Assert.Equal("/Pages/Search/SearchPage.xaml", Phone.Page.Path);
+            Assert.Equal("flying", Find<TextBox>("searchTextBox").Text);
         }
 
         [Fact]

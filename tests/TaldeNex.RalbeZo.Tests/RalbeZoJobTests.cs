@@ -301,26 +301,28 @@ namespace TaldeNex.RalbeZo.Tests
         }
 
         [Fact]
-        public void Switching_away_and_back_keeps_the_section_photo_and_playing_position()
+        public void After_the_phone_ends_the_app_the_section_photo_and_playing_position_come_back()
         {
             StartOnMainPage();
             Phone.Tap("secondColumnSections", 3);
-            Phone.Deactivate();
+            Phone.Tombstone();
             Phone.Activate();
+            Assert.Equal("Africa", Find<TextBlock>("pageTitle").Text);
             Assert.Equal(new[] { "Solar power for rural markets" }, Texts(Find<ListBox>("articleList")));
 
             Phone.Back();
+            Assert.Equal("/MainPage.xaml", Phone.Page.Path);
             Phone.Tap("topPhotoList", 0);
             Phone.Wait(1);
             Phone.AppBar(1);
-            Phone.Deactivate();
+            Phone.Tombstone();
             Phone.Activate();
             Assert.Equal(1, Find<Pivot>("photosPivot").SelectedIndex);
 
             Phone.Back();
             Phone.Tap("videosList", 0);
             Phone.Wait(20);
-            Phone.Deactivate();
+            Phone.Tombstone();
             Phone.Activate();
             Assert.Equal(MediaPluginState.Playing, Find<SMFPlayer>("smfPlayer").PlayState);
             Assert.Contains(Phone.Printed, l => l.StartsWith("player seek 00:00:20"));

@@ -2,19 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using System.Windows.Navigation;
-using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Devices;
-using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using TaldeNex.Neurons.Framework;
-using TaldeNex.Neurons.Framework.Helpers;
 using TaldeNex.RalbeZo.AppCore;
 using TaldeNex.RalbeZo.Framework;
 using TaldeNex.RalbeZo.ItemViewMoels;
-using TaldeNex.RalbeZo.Pages.ArticleList;
 using TaldeNex.RalbeZo.Services;
-using Web.StandIn;
 using Xunit;
 
 namespace TaldeNex.RalbeZo.Tests
@@ -22,14 +15,11 @@ namespace TaldeNex.RalbeZo.Tests
     /// <summary>The rules the RalbeZo jobs rest on, on the app's classes set up as Initializer sets them up.</summary>
     public class RalbeZoRulesTests
     {
-        private static readonly WebReplacement Web = new WebReplacement();
-
         static RalbeZoRulesTests()
         {
             Deployment.Reset();
             new PhoneApplicationService();
             System.IO.IsolatedStorage.IsolatedStorageSettings.Folder = Path.Combine(Path.GetTempPath(), "ralbezo-rules-" + Guid.NewGuid());
-            Web.UseAsProxy();
             Initializer.Init();
         }
 
@@ -62,17 +52,6 @@ namespace TaldeNex.RalbeZo.Tests
             };
             Assert.Equal("Aid's arrival: \"a start\" & more", article.Title);
             Assert.Equal(new[] { "First bold line.", "Second & last." }, article.Paragraphs);
-        }
-
-        [Fact]
-        public void A_tombstoned_section_is_restored_with_its_services_injected()
-        {
-            var section = new SectionViewModel("Africa", "africa");
-            PhoneApplicationService.Current.State["ArticleListViewModel.Data"] = section.ToJsonString();
-            var viewModel = IoC.Get<ArticleListViewModel>();
-            Assert.Equal("Africa", viewModel.Title);
-            Deployment.Current.Dispatcher.Settle(TimeSpan.FromMilliseconds(150), () => Web.IsBusy);
-            Assert.Equal("Solar power for rural markets", viewModel.ArticleViewModels.Single().Title);
         }
     }
 }

@@ -149,7 +149,9 @@ namespace TaldeNex.Neurons.Pages.Search
         {
             SearchResultRootRss = DataService.DeserializeStreamToBusinessObject(searchResultsString);
             SearchResults = SearchResultRootRss.Items.Select(rssItem => rssItem.ToVideoItemViewModel).ToList();
-            BeginInvokeOnUIThread(() =>
+            // At the end of the queue, so that results restored while the page is built still
+            // move it to its state.
+            Deployment.Current.Dispatcher.BeginInvoke(() =>
                                       {
                                          
                                           RaisePropertyChanged(() => SearchResults);

@@ -51,7 +51,10 @@ namespace TaldeNex.Neurons.Pages.VideoPlayer
             // overwrite a later selection.
             if (PhoneApplicationService.Current.State.ContainsKey("VideoPlayerViewModel.Data"))
             {
-                Data = PhoneApplicationService.Current.State["VideoPlayerViewModel.Data"];
+                // Kept as a media hub tile keeps the video, by address and title: the phone's
+                // state store cannot serialize a view model.
+                var data = (string[])PhoneApplicationService.Current.State["VideoPlayerViewModel.Data"];
+                Data = new VideoItemViewModel(new Uri(data[0]), data[1]);
                 PhoneApplicationService.Current.State.Remove("VideoPlayerViewModel.Data");
             }
 
@@ -66,7 +69,7 @@ namespace TaldeNex.Neurons.Pages.VideoPlayer
         {
             // Only Data is saved here; the playback position is restored from state but never
             // written in this file.
-            PhoneApplicationService.Current.State["VideoPlayerViewModel.Data"] = Data;
+            PhoneApplicationService.Current.State["VideoPlayerViewModel.Data"] = new[] { RealData.YoutubeUrl.OriginalString, RealData.Title };
         }
 
         public override void OnDataSet()

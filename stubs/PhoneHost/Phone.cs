@@ -345,7 +345,9 @@ namespace PhoneHost
         private static string Describe(object element)
         {
             var framework = element as FrameworkElement;
-            var hidden = framework != null && framework.Visibility == Visibility.Collapsed ? " (hidden)" : "";
+            var hidden = "";
+            // Hidden when it, or anything that holds it, is collapsed.
+            for (var e = framework; e != null; e = e.Parent) if (e.Visibility == Visibility.Collapsed) hidden = " (hidden)";
             if (element is TextBlock) return "\"" + ((TextBlock)element).Text + "\"" + hidden;
             if (element is TextBox) return "text box \"" + ((TextBox)element).Text + "\"" + hidden;
             if (element is ButtonBase) return "button " + Texts(framework) + (((ButtonBase)element).IsEnabled ? "" : " (disabled)") + hidden;

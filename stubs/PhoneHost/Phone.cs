@@ -125,6 +125,8 @@ namespace PhoneHost
             try { handled = App != null && App.RaiseUnhandledException(ex); }
             catch (Exception inner) { ex = inner; }
             if (handled || !IsRunning) return;
+            // The phone ends an app that did not handle an exception as Back on its first page does, without Closing.
+            if (App != null) App.RaiseExit();
             IsRunning = false;
             if (ex.GetType().Name == "ApplicationExitException") Print("app closed");
             else Print("app ended: unhandled " + ex.GetType().Name + ": " + ex.Message);

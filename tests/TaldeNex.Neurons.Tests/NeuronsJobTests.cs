@@ -59,7 +59,7 @@ namespace TaldeNex.Neurons.Tests
         }
 
         [Fact]
-        public void A_video_opens_plays_and_goes_on_the_media_hub_and_one_without_a_stream_says_so()
+        public void A_video_opens_plays_and_goes_on_the_media_hub()
         {
             StartOnMainPage();
             Phone.Tap("tedListBox", 1);
@@ -73,7 +73,8 @@ namespace TaldeNex.Neurons.Tests
 
             Phone.Back();
             Phone.Tap("sciencedumpList", 0);
-            Assert.Contains("Video play failure: Please contact app developer.", MessageBox.Shown);
+            Assert.Equal(MediaPluginState.Playing, Find<SMFPlayer>("smfPlayer").PlayState);
+            Assert.Equal("rtsp://v1.cache.youtube.example/6Tn3-eB_hcQ/video.3gp", Find<SMFPlayer>("smfPlayer").Playlist.Single().MediaSource.OriginalString);
         }
 
         [Theory]
@@ -135,7 +136,7 @@ namespace TaldeNex.Neurons.Tests
         }
 
         [Fact]
-        public void Started_from_the_media_hub_the_video_plays_without_being_written_again()
+        public void Started_from_the_media_hub_the_video_plays_without_being_written_again_and_one_without_a_stream_says_so()
         {
             Start("history=True&historyTitle=The%20hidden%20life%20of%20city%20rivers&historyYouTubeUrl=tag%3Ayoutube.com%2C2008%3Avideo%3AtEdVid00002");
             Phone.Wait(13);
@@ -144,6 +145,11 @@ namespace TaldeNex.Neurons.Tests
             Assert.Equal(MediaPluginState.Playing, player.PlayState);
             Assert.Equal("The hidden life of city rivers", player.Playlist.Single().Title);
             Assert.Empty(MediaHistory.Instance.RecentPlays);
+
+            Phone.Dispose();
+            Start("history=True&historyTitle=Gone&historyYouTubeUrl=http%3A%2F%2Fwww.youtube.com%2Fwatch%3Fv%3DnoSuchVid01");
+            Phone.Wait(13);
+            Assert.Contains("Video play failure: Please contact app developer.", MessageBox.Shown);
         }
 
         [Fact]

@@ -126,10 +126,15 @@ namespace PhoneHost
             catch (Exception inner) { ex = inner; }
             if (handled || !IsRunning) return;
             // The phone ends an app that did not handle an exception as Back on its first page does, without Closing.
+            End(ex.GetType().Name == "ApplicationExitException" ? "app closed" : "app ended: unhandled " + ex.GetType().Name + ": " + ex.Message);
+        }
+
+        /// <summary>The instance ends: Exit, once, and the line that says how.</summary>
+        private void End(string line)
+        {
             if (App != null) App.RaiseExit();
             IsRunning = false;
-            if (ex.GetType().Name == "ApplicationExitException") Print("app closed");
-            else Print("app ended: unhandled " + ex.GetType().Name + ": " + ex.Message);
+            Print(line);
         }
 
         private void Guard(Action action)
@@ -219,9 +224,7 @@ namespace PhoneHost
             {
                 if (Frame.PressBack()) return;
                 _service.RaiseClosing();
-                App.RaiseExit();
-                IsRunning = false;
-                Print("app closed");
+                End("app closed");
             });
             Settle();
         }
@@ -256,9 +259,7 @@ namespace PhoneHost
             {
                 _keptState = Keep(_service.State);
                 _keptPages = Frame.Journal().Select(p => new KeyValuePair<Uri, Dictionary<string, KeyValuePair<string, string>>>(p.Key, Keep(p.Value))).ToList();
-                App.RaiseExit();
-                IsRunning = false;
-                Print("app tombstoned");
+                End("app tombstoned");
             });
         }
 

@@ -219,13 +219,17 @@ namespace Web.StandIn
                 ((string)i["title"]).IndexOf(text ?? "", StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
-        /// <summary>A pipe answer with the escaped rtsp address of the video, when the data holds it.</summary>
+        /// <summary>
+        /// A pipe answer with the escaped rtsp addresses of the video, low quality first, as a feed
+        /// lists its formats, when the data holds it.
+        /// </summary>
         private JsonObject VideoLookup(string videoId)
         {
             var items = new JsonArray();
             var known = Directory.GetFiles(_data, "*.json").Any(f => Regex.IsMatch(File.ReadAllText(f), @"(v=|/videos/|:video:)" + Regex.Escape(videoId) + @"\b"));
             if (known && videoId.Length > 0)
-                items.Add(new JsonObject { ["content"] = "rtsp://v1.cache.youtube.example/" + videoId + "/video.3gp" });
+                foreach (var file in new[] { "video.3gp", "video-hq.3gp" })
+                    items.Add(new JsonObject { ["content"] = "rtsp://v1.cache.youtube.example/" + videoId + "/" + file });
             return new JsonObject { ["count"] = items.Count, ["value"] = new JsonObject { ["items"] = items } };
         }
 

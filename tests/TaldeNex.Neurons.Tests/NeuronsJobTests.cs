@@ -75,12 +75,20 @@ namespace TaldeNex.Neurons.Tests
             Phone.Tap("sciencedumpList", 0);
             Assert.Equal(MediaPluginState.Playing, Find<SMFPlayer>("smfPlayer").PlayState);
             Assert.Equal("rtsp://v1.cache.youtube.example/6Tn3-eB_hcQ/video.3gp", Find<SMFPlayer>("smfPlayer").Playlist.Single().MediaSource.OriginalString);
+
+            // A video without a large picture plays too, and is not put on the media hub.
+            Phone.Back();
+            Phone.Tap("rsaList", 1);
+            Assert.True(Phone.IsRunning);
+            Assert.Equal(MediaPluginState.Playing, Find<SMFPlayer>("smfPlayer").PlayState);
+            Assert.Equal(2, MediaHistory.Instance.RecentPlays.Count);
         }
 
         [Theory]
         [InlineData("tedSearchButton", "Search TED", "FLYING", "neuron=tedtalksdirector", 2)]
         [InlineData("rsaSearchButton", "Search RSA", "schools", "neuron=theRSAorg", 1)]
         [InlineData("foraSearchButton", "Search FORA.tv", "flying", "neuron=ForaTv", 0)]
+        [InlineData("foraSearchButton", "Search FORA.tv", "R&D", "neuron=ForaTv", 1)]
         public void A_channel_is_searched_with_its_own_identifier(string button, string title, string text, string identifier, int found)
         {
             StartOnMainPage();
@@ -89,7 +97,7 @@ namespace TaldeNex.Neurons.Tests
             Assert.Equal("/Pages/Search/SearchPage.xaml", Phone.Page.Path);
             Assert.Equal(title, Find<TextBlock>("PageTitle").Text);
             Phone.Type("searchTextBox", text, true);
-            Assert.Contains(Phone.Web.Requests, url => url.Contains(identifier) && url.Contains("searchString=" + text));
+            Assert.Contains(Phone.Web.Requests, url => url.Contains(identifier) && url.Contains("searchString=" + System.Net.WebUtility.UrlEncode(text)));
             Assert.Equal(found, Find<ListBox>("searchResultsList").Containers.Count);
             Assert.Equal(found > 0 ? "HasSearchResults" : "NotHasSearchResults", State(Phone.Page, "SearchResultsStates"));
             Assert.Equal(found > 0 ? Visibility.Collapsed : Visibility.Visible, Find<TextBlock>("noSearchResultsText").Visibility);

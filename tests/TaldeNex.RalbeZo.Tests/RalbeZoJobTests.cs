@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -56,7 +57,7 @@ namespace TaldeNex.RalbeZo.Tests
         }
 
         [Fact]
-        public void A_second_start_shows_the_cached_news_at_once_and_hides_the_splash_after_three_seconds()
+        public void A_second_start_shows_the_cached_news_at_once_hides_the_splash_after_three_seconds_and_takes_a_new_top_photo()
         {
             Start();
             Phone.Wait(17);
@@ -65,6 +66,19 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.Equal(2, Find<ListBox>("topStoriesList").Containers.Count);
             Phone.Wait(3);
             Assert.Equal("NotIsSplashVisible", State("SplashStates"));
+
+            // Fresh news whose first photo is new replaces the cached top photo.
+            var data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ralbezo-new-photo-" + Guid.NewGuid())).FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            var news = Path.Combine(data, "ralbezo-news.json");
+            File.WriteAllText(news, File.ReadAllText(news).Replace("Harvest season in the highlands", "Night falls on the harbour"));
+            using (var web = new WebReplacement(data))
+            {
+                Start(web: web);
+                Phone.Wait(1);
+                Assert.Equal(new[] { "Night falls on the harbour" }, Texts(Find<ListBox>("topPhotoList")));
+            }
         }
 
         [Fact]
@@ -271,6 +285,12 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.EndsWith("UNNewsRadio3.jpg", ((System.Windows.Media.Imaging.BitmapImage)Find<Image>("poster").Source).UriSource.OriginalString);
             Assert.Equal("IsRadio", MediaHistory.Instance.NowPlaying.PlayerContext["historyTag"]);
             Assert.Equal(2, MediaHistory.Instance.RecentPlays.Count);
+
+            // A video after the radio: the radio's posters stop.
+            Phone.Back();
+            Phone.Tap("videosList", 0);
+            Phone.Wait(61);
+            Assert.Null(Find<Image>("poster").Source);
         }
 
         [Fact]

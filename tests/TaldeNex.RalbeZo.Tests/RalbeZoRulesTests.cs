@@ -29,7 +29,7 @@ namespace TaldeNex.RalbeZo.Tests
         }
 
         [Fact]
-        public void The_feed_splits_into_photos_videos_radio_latest_and_articles_dropping_a_video_without_thumbnails()
+        public void The_feed_splits_into_photos_videos_radio_latest_and_articles_dropping_videos_without_a_small_thumbnail()
         {
             var model = IoC.Get<IRssItemsToViewModelsTransformer>().Transform(DataService.DeserializeStreamToBusinessObject(Data("ralbezo-news.json")));
             Assert.Equal(3, model.Photos.Count);
@@ -47,10 +47,10 @@ namespace TaldeNex.RalbeZo.Tests
         {
             var article = new ArticleItemViewModel
             {
-                Title = "Aid&#39s arrival: \u0093a start\u0094 &amp; more",
+                Title = "Aid&#39s caf&#233; arrival: \u0093a start\u0094 &amp; more",
                 HtmlContent = "<p>First <b>bold</b> line.</p><p> </p><p>Second &amp; last.</p>"
             };
-            Assert.Equal("Aid's arrival: \"a start\" & more", article.Title);
+            Assert.Equal("Aid's caf\u00e9 arrival: \"a start\" & more", article.Title);
             Assert.Equal(new[] { "First bold line.", "Second & last." }, article.Paragraphs);
         }
     }

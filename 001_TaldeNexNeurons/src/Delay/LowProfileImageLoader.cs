@@ -323,8 +323,13 @@ namespace Delay
             Image image = (Image)o;
             Uri newUri = (Uri)e.NewValue;
 
+            // A cleared address clears the picture at once; the worker is given no null address.
+            if (null == newUri)
+            {
+                image.Source = null;
+            }
             // This branch loads directly on the UI thread with no queueing.
-            if (!IsEnabled || DesignerProperties.IsInDesignTool) // HACK: Sizeable start-up perf hit in VS2010 design viewer/binding debugger.
+            else if (!IsEnabled || DesignerProperties.IsInDesignTool) // HACK: Sizeable start-up perf hit in VS2010 design viewer/binding debugger.
             {
                 image.Source = new BitmapImage(newUri);
             }

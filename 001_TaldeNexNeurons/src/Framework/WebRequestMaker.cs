@@ -38,9 +38,8 @@ namespace TaldeNex.Neurons.Framework
                 // WP7 Silverlight apears to be executing the callback immediately (i.e. when HaveResponse = false)
                 if (!request.HaveResponse)
                 {
-                    if (!requestState.WasFailureOrCompleteInvoked)
+                    if (requestState.TryMarkInvoked(false))
                          OnTimeoutOrTechFail();
-                    requestState.WasFailureInvoked = true;
                     return;
                 }
 
@@ -50,24 +49,26 @@ namespace TaldeNex.Neurons.Framework
                     Stream d = response.GetResponseStream();
 
                     // A response stream that cannot be read counts as a failure.
+                    // The flag is set before onCompleted runs, so an exception it throws is not also
+                    // reported as a failure. A response that nobody reads is closed.
                     if (d.CanRead)
                     {
-                        if (!requestState.WasFailureOrCompleteInvoked)
+                        if (requestState.TryMarkInvoked(true))
                         onCompleted(d);
-                        requestState.WasCompletedInvoked = true;
+                        else
+                            response.Close();
                     }
                     else 
                     {
-                        if (!requestState.WasFailureOrCompleteInvoked)
+                        if (requestState.TryMarkInvoked(false))
                          OnTimeoutOrTechFail();
-                        requestState.WasFailureInvoked = true;
+                        response.Close();
                     }
                 }
                 catch (Exception) // live tile thinks it's a good idea to cause a Invalid operation Exception...
                 {
-                    if (!requestState.WasFailureOrCompleteInvoked)
+                    if (requestState.TryMarkInvoked(false))
                         OnTimeoutOrTechFail();
-                    requestState.WasFailureInvoked = true;
                 }
             }, null);
 
@@ -76,10 +77,9 @@ namespace TaldeNex.Neurons.Framework
             // failure call.
             DispatcherTimerHelper.On(timeout, () =>
             {
-                if (!request.HaveResponse && !requestState.WasFailureOrCompleteInvoked)
+                if (!request.HaveResponse && requestState.TryMarkInvoked(false))
                 {
                     request.Abort();
-                    requestState.WasFailureInvoked = true;
                     OnTimeoutOrTechFail();
                 }
             });
@@ -122,6 +122,24 @@ namespace TaldeNex.Neurons.Framework
     /// </summary>
     public class RequestState
     {
+        /// <summary>
+        /// Sets the completed or the failure flag under a lock and returns true only to the first
+        /// path, so the response thread and the timer never both call back.
+        /// </summary>
+        public bool TryMarkInvoked(bool completed)
+        {
+            lock (this)
+            {
+                if (WasFailureOrCompleteInvoked)
+                    return false;
+                if (completed)
+                    WasCompletedInvoked = true;
+                else
+                    WasFailureInvoked = true;
+                return true;
+            }
+        }
+
         public bool WasFailureOrCompleteInvoked { get { return WasCompletedInvoked || WasFailureInvoked; } }
 
         bool wasFailureInvoked;

@@ -33,6 +33,11 @@ namespace TaldeNex.Neurons.Services
         /// </summary>
         public void PlayingVideo(VideoItemViewModel video)
         {
+            // A video without a large picture has no tile image, so, as with no image, nothing
+            // is written to the media hub.
+            if (video.HighResImageUrl == null)
+                return;
+
             // load in the imagedata
             ImageServiceInstance.GetImageData(
                      video.HighResImageUrl.OriginalString,

@@ -38,6 +38,13 @@ namespace TaldeNex.Neurons.Framework.Navigation
 
         private void OnNavigateTo(NavigateToMessage obj)
         {
+            // A message from another thread is handled on the UI thread, where Navigated reads
+            // the queued actions and data and where the frame lives.
+            if (!Deployment.Current.Dispatcher.CheckAccess())
+            {
+                DispatcherHelper.BeginInvokeOnUIThread(() => OnNavigateTo(obj));
+                return;
+            }
             if (obj.ActionToFireAfterNavigation != null)
             {
                 // Navigated is hooked only on the first message that carries an action or data.
@@ -55,8 +62,7 @@ namespace TaldeNex.Neurons.Framework.Navigation
                 _registeredFailedNavigation = true;
                 Frame.NavigationFailed += Frame_NavigationFailed;
             }
-            // Frame.Navigate must run on the UI thread, and messages may arrive from other
-            // threads.
+            // Frame.Navigate must run on the UI thread, where this now runs.
             DispatcherHelper.BeginInvokeOnUIThread(() => DoActualNavigation(obj));
         }
 
@@ -83,6 +89,9 @@ namespace TaldeNex.Neurons.Framework.Navigation
 
         private void FrameNavigationFailed(Exception ex, string Uri)
         {
+            // What was queued for the failed navigation is dropped, so it reaches no later page.
+            actionsToFireAfterNavigation.Clear();
+            _dataToSetAfterNavigation = null;
             if (System.Diagnostics.Debugger.IsAttached)
             {
                 System.Diagnostics.Debugger.Break();
@@ -91,8 +100,8 @@ namespace TaldeNex.Neurons.Framework.Navigation
 
         void Frame_NavigationFailed(object sender, System.Windows.Navigation.NavigationFailedEventArgs e)
         {
-            // Marked as handled so the failure is not raised further; it only breaks into an
-            // attached debugger.
+            // Marked as handled so the failure is not raised further; it drops what was queued and
+            // breaks into an attached debugger.
             e.Handled = true;
             FrameNavigationFailed(e.Exception, e.Uri.OriginalString);
         }
@@ -108,12 +117,14 @@ namespace TaldeNex.Neurons.Framework.Navigation
 
         void Frame_Navigated(object sender, NavigationEventArgs e)
         {
-            // Actions run before the data reaches the new page.
-            foreach (var item in actionsToFireAfterNavigation)
+            // Actions run before the data reaches the new page. They are taken off the list
+            // first, so an action that queues another navigation keeps that one's action.
+            var actions = actionsToFireAfterNavigation.ToArray();
+            actionsToFireAfterNavigation.Clear();
+            foreach (var item in actions)
             {
                 item();
             }
-            actionsToFireAfterNavigation.Clear();
 
             if (_dataToSetAfterNavigation != null)
             {
@@ -157,8 +168,10 @@ namespace TaldeNex.Neurons.Framework.Navigation
         public void StopService()
         {
             Frame.Navigated -= Frame_Navigated;
+            _initialized = false;
             Messenger.Unregister<NavigateBackMessage>(this, OnNavigationBack);
             Messenger.Unregister<NavigateToMessage>(this, OnNavigateTo);
+            Messenger.Unregister<DelayNavigateToMessage>(this);
         }
 
         public PhoneApplicationFrame Frame

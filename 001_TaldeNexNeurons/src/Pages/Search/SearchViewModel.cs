@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.IO;
+using System.Net;
 using GalaSoft.MvvmLight.Command;
 using TaldeNex.Neurons.Framework;
 using TaldeNex.Neurons.Framework.Helpers;
@@ -94,9 +95,9 @@ namespace TaldeNex.Neurons.Pages.Search
         {
             get
             {
-                // The source identifier and the search text fill the two query parameters, and the
-                // feed is asked to render JSON.
-                return string.Format("http://pipes.yahoo.com/pipes/pipe.run?_id=d6c05a02fcaf26f791cee802a6026c50&_render=json&neuron={0}&searchString={1}", GetSearchIdentifierFor(RealData), SearchString);
+                // The source identifier and the URL-encoded search text fill the two query
+                // parameters, and the feed is asked to render JSON.
+                return string.Format("http://pipes.yahoo.com/pipes/pipe.run?_id=d6c05a02fcaf26f791cee802a6026c50&_render=json&neuron={0}&searchString={1}", GetSearchIdentifierFor(RealData), HttpUtility.UrlEncode(SearchString));
             }
         }
         public string RealData

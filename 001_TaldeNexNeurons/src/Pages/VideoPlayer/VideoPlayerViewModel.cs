@@ -111,9 +111,9 @@ namespace TaldeNex.Neurons.Pages.VideoPlayer
 
             myString = myString.Replace("\\/", "/");
 
-            var oRegex = new Regex(@"rtsp://(.*)3gp", RegexOptions.Singleline);
+            var oRegex = new Regex(@"rtsp://(.*?)3gp", RegexOptions.Singleline);
             var oMatch = oRegex.Match(myString);
-            //just grab that 3gp url based on this regex
+            //just grab the first 3gp url based on this regex
             Uri youTubeUri;
             // When nothing matches, oMatch.Value is empty, TryCreate fails and the failure path
             // runs.
@@ -129,9 +129,17 @@ namespace TaldeNex.Neurons.Pages.VideoPlayer
                 BeginInvokeOnUIThread(() => PlayerSourceUri = youTubeUri);
         }
 
+        /// <summary>
+        /// Runs on the request's thread or the timer's, so the dialog and the end of loading are
+        /// queued on the UI thread.
+        /// </summary>
         private void OnYouTubeFailure()
         {
-            DialogService.ShowMessageBox("Please contact app developer.", "Video play failure", MessageBoxButton.OK);
+            BeginInvokeOnUIThread(() =>
+            {
+                IsLoading = false;
+                DialogService.ShowMessageBox("Please contact app developer.", "Video play failure", MessageBoxButton.OK);
+            });
         }
 
         [Dependency]

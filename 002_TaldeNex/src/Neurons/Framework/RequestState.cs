@@ -30,6 +30,24 @@ namespace TaldeNex.Neurons.Framework
 
         bool _wasCompletedInvoked;
 
+        /// <summary>
+        /// Sets the completed or the failure flag under a lock and returns true only to the first
+        /// path, so the response thread and the timer never both call back.
+        /// </summary>
+        public bool TryMarkInvoked(bool completed)
+        {
+            lock (this)
+            {
+                if (WasFailureOrCompleteInvoked)
+                    return false;
+                if (completed)
+                    WasCompletedInvoked = true;
+                else
+                    WasFailureInvoked = true;
+                return true;
+            }
+        }
+
         public bool WasCompletedInvoked
         {
             get

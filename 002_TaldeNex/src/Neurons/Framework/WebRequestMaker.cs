@@ -32,9 +32,8 @@ namespace TaldeNex.Neurons.Framework
                 // No response: report failure unless the timer has already done so.
                 if (!request.HaveResponse)
                 {
-                    if (!requestState.WasFailureOrCompleteInvoked)
+                    if (requestState.TryMarkInvoked(false))
                         OnTimeoutOrTechFail();
-                    requestState.WasFailureInvoked = true;
                     return;
                 }
 
@@ -42,25 +41,27 @@ namespace TaldeNex.Neurons.Framework
                 {
                     var response = request.EndGetResponse(result2);
                     var responseStream = response.GetResponseStream();
-                    // The open stream is handed to onCompleted and not disposed here.
+                    // The open stream is handed to onCompleted and not disposed here. The flag is set
+                    // before onCompleted runs, so an exception it throws is not also reported as a
+                    // failure. A response that nobody reads is closed.
                     if (responseStream.CanRead)
                     {
-                        if (!requestState.WasFailureOrCompleteInvoked)
+                        if (requestState.TryMarkInvoked(true))
                             onCompleted(responseStream);
-                        requestState.WasCompletedInvoked = true;
+                        else
+                            response.Close();
                     }
                     else
                     {
-                        if (!requestState.WasFailureOrCompleteInvoked)
+                        if (requestState.TryMarkInvoked(false))
                             OnTimeoutOrTechFail();
-                        requestState.WasFailureInvoked = true;
+                        response.Close();
                     }
                 }
                 catch (Exception)
                 {
-                    if (!requestState.WasFailureOrCompleteInvoked)
+                    if (requestState.TryMarkInvoked(false))
                         OnTimeoutOrTechFail();
-                    requestState.WasFailureInvoked = true;
                 }
             }, null);
 
@@ -70,13 +71,12 @@ namespace TaldeNex.Neurons.Framework
                 // A response has arrived, so the callback owns reporting and the timer stays
                 // silent.
                 if (request.HaveResponse) return;
-                if (requestState.WasFailureOrCompleteInvoked)
+                if (!requestState.TryMarkInvoked(false))
                     return;
 
-                // Abort ends the pending request; the flag keeps the callback from reporting a
-                // second result.
+                // Abort ends the pending request; the flag, set first, keeps the callback from
+                // reporting a second result.
                 request.Abort();
-                requestState.WasFailureInvoked = true;
                 OnTimeoutOrTechFail();
             });
         }

@@ -76,10 +76,9 @@ namespace TaldeNex.RalbeZo.Framework
 				// bindings see it.
 				if (Tag != null)
 					ViewModel.Data = Tag;
-				// This compares the page type with a view model type, so the cast and IsLoading
-				// line runs only if they are equal.
-				if (GetType() == typeof(MainPageViewModel))
-					ObjectHelper.As<MainPageViewModel>(this).IsLoading = true;
+				// The main page's view model shows it is loading until its news arrives.
+				if (ViewModel.GetType() == typeof(MainPageViewModel))
+					ObjectHelper.As<MainPageViewModel>(ViewModel).IsLoading = true;
 				SetDataContext();
 				// Binds the page's visual state to the view model's CurrentStateName; this must
 				// follow SetDataContext because the binding resolves against DataContext.
@@ -109,8 +108,9 @@ namespace TaldeNex.RalbeZo.Framework
 
 		protected void DoBaseBackKey(CancelEventArgs e)
 		{
-			// Throws if ViewModel is null, unlike the navigation overrides.
-			ViewModel.OnBackkeyPress(e);
+			// Like the navigation overrides, a page without a ViewModel goes back normally.
+			if (ViewModel != null)
+				ViewModel.OnBackkeyPress(e);
 			base.OnBackKeyPress(e);
 		}
 

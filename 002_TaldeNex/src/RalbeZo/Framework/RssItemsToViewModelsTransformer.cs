@@ -46,11 +46,12 @@ namespace TaldeNex.RalbeZo.Framework
         }
 
         /// <summary>
-        /// Returns null instead of throwing when thumbnail data is absent.
+        /// Returns null instead of throwing when thumbnail data, or its 120-pixel thumbnail, is
+        /// absent.
         /// </summary>
         private VideoItemViewModel ConvertToVideo(RssItem rssItem)
         {
-            if (rssItem.MediaGroup == null || rssItem.MediaGroup.Thumbnails == null)
+            if (rssItem.MediaGroup == null || rssItem.MediaGroup.Thumbnails == null || !rssItem.MediaGroup.Thumbnails.Any(m => m.Width == 120))
             {
                 return null;
             }

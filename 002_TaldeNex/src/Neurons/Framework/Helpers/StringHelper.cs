@@ -15,8 +15,9 @@ namespace TaldeNex.Neurons.Framework.Helpers
         {
             string newValue = str;
             // Finds numeric character references with no closing semicolon, for example "&#39" in
-            // "it&#39s".
-            var matches = new Regex("&#[0-9]+(?!;)").Matches(str);  
+            // "it&#39s". The whole number must be followed by something else, so "&#233;" is
+            // left whole.
+            var matches = new Regex("&#[0-9]+(?![0-9;])").Matches(str);  
             List<string> distinct = new List<string>();  
             foreach (Match match in matches)
             {  

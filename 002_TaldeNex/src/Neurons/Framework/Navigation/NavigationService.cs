@@ -43,6 +43,13 @@ namespace TaldeNex.Neurons.Framework.Navigation
 
         private void OnNavigateTo(NavigateToMessage obj)
         {
+            // A message from another thread is handled on the UI thread, where Navigated reads
+            // the queued actions and data and where the frame lives.
+            if (!Deployment.Current.Dispatcher.CheckAccess())
+            {
+                DispatcherHelper.BeginInvokeOnUIThread(() => OnNavigateTo(obj));
+                return;
+            }
             // Actions pile up until the next Navigated event; if several requests arrive first,
             // only the last Data survives.
             if (obj.ActionToFireAfterNavigation != null)
@@ -63,7 +70,7 @@ namespace TaldeNex.Neurons.Framework.Navigation
                 Frame.NavigationFailed += Frame_NavigationFailed;
             }
 
-            // Navigation runs on the UI thread, so messages sent from other threads still work.
+            // Navigation runs on the UI thread, where this now runs.
             DispatcherHelper.BeginInvokeOnUIThread(() => DoActualNavigation(obj));
         }
 
@@ -90,7 +97,10 @@ namespace TaldeNex.Neurons.Framework.Navigation
 
         private void FrameNavigationFailed(Exception ex, string Uri)
         {
-            // Failures only break into an attached debugger; otherwise nothing happens.
+            // What was queued for the failed navigation is dropped, so it reaches no later page.
+            // Failures otherwise only break into an attached debugger.
+            actionsToFireAfterNavigation.Clear();
+            _dataToSetAfterNavigation = null;
             if (Debugger.IsAttached)
             {
                 Debugger.Break();
@@ -116,13 +126,14 @@ namespace TaldeNex.Neurons.Framework.Navigation
         private void Frame_Navigated(object sender, NavigationEventArgs e)
         {
             // Any completed navigation, back navigation included, runs and clears the queued
-            // actions.
-            foreach (var a in actionsToFireAfterNavigation)
+            // actions. They are taken off the list first, so an action that queues another
+            // navigation keeps that one's action.
+            var actions = actionsToFireAfterNavigation.ToArray();
+            actionsToFireAfterNavigation.Clear();
+            foreach (var a in actions)
             {
                 a();
             }
-
-            actionsToFireAfterNavigation.Clear();
 
             if (_dataToSetAfterNavigation != null)
             {
@@ -164,8 +175,10 @@ namespace TaldeNex.Neurons.Framework.Navigation
         public void StopService()
         {
             Frame.Navigated -= Frame_Navigated;
+            _initialized = false;
             Messenger.Unregister<NavigateBackMessage>(this, OnNavigationBack);
             Messenger.Unregister<NavigateToMessage>(this, OnNavigateTo);
+            Messenger.Unregister<DelayNavigateToMessage>(this, OnDelayNavigateTo);
         }
 
         public PhoneApplicationFrame Frame

@@ -22,12 +22,9 @@ namespace TaldeNex.RalbeZo.Pages.Article
             o.SetValue(NonVirtualizedItemsSourceProperty, value);
         }
 
-        /// <summary>
-        /// The getter casts the stored value to double, while the setter stores an IEnumerable.
-        /// </summary>
-        public static double GetNonVirtualizedItemsSource(ListBox o)
+        public static IEnumerable GetNonVirtualizedItemsSource(ListBox o)
         {
-            return (double) o.GetValue(NonVirtualizedItemsSourceProperty);
+            return (IEnumerable) o.GetValue(NonVirtualizedItemsSourceProperty);
         }
         /// <summary>
         /// Runs each time the attached property is set; the new value must be an IEnumerable.

@@ -317,6 +317,7 @@ namespace TaldeNex.RalbeZo.Pages.Main
             if (newTopPhoto != null && (TopPhotoViewModel == null || newTopPhoto.Title != TopPhotoViewModel.Title))
             {
                 TopPhotoViewModel = newTopPhoto;
+                RaisePropertyChanged(() => TopPhotoViewModel);
             }
 
             foreach (var article in msg.Content.Latest.Where(l => !TopStoriesViewModels.Any(t => t.Title == l.Title)))

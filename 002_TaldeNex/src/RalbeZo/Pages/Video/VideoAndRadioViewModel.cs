@@ -67,6 +67,9 @@ namespace TaldeNex.RalbeZo.Pages.Video
         public override void OnDataSet()
         {
             IsMediaBarVisible = true;
+            // The poster rotation of an item before this one stops.
+            if (_posterTimer != null)
+                _posterTimer.Stop();
             _poster = null;
             IsPosterVisible = false;
             IsMediaLoading = true;

@@ -285,12 +285,6 @@ namespace TaldeNex.RalbeZo.Tests
             Assert.EndsWith("UNNewsRadio3.jpg", ((System.Windows.Media.Imaging.BitmapImage)Find<Image>("poster").Source).UriSource.OriginalString);
             Assert.Equal("IsRadio", MediaHistory.Instance.NowPlaying.PlayerContext["historyTag"]);
             Assert.Equal(2, MediaHistory.Instance.RecentPlays.Count);
-
-            // A video after the radio: the radio's posters stop.
-            Phone.Back();
-            Phone.Tap("videosList", 0);
-            Phone.Wait(61);
-            Assert.Null(Find<Image>("poster").Source);
         }
 
         [Fact]

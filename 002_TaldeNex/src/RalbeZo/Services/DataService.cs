@@ -161,13 +161,21 @@ namespace TaldeNex.RalbeZo.Services
 
         public void WithRootModel(Action<RootModel> action)
         {
-            // When the model is not loaded yet, the action runs on the next model change.
+            // When the model is not loaded yet, the action runs on the next model change only.
             if (RootModel != null)
                 action(RootModel);
             else
+            {
                 // Kept alive: the messenger holds closures weakly, and nothing else holds this one.
-                IoC.Get<IMessenger>().Register<RootModelChangedMessage>(this,
-                                                                        msg => action(msg.Content), true);
+                // It runs once, for the first model, and then unregisters itself.
+                Action<RootModelChangedMessage> once = null;
+                once = msg =>
+                {
+                    IoC.Get<IMessenger>().Unregister(this, once);
+                    action(msg.Content);
+                };
+                IoC.Get<IMessenger>().Register(this, once, true);
+            }
         }
     }
 }

@@ -76,6 +76,8 @@ namespace TaldeNex.RalbeZo.Pages.Video
             // The position is also saved here, before DoBaseBackKey runs.
             IsolatedStorageHelper.SetSetting("LastPlaybackPositionTotalSeconds", smfPlayer.PlaybackPosition.TotalSeconds);
             DoBaseBackKey(e);
+            // Back leaves this page for good, so it takes no more messages.
+            IoC.Get<IMessenger>().Unregister(this);
         }
         /// <summary>
         /// Ninject can inject this property, but the constructor also sets it from IoC.

@@ -200,12 +200,12 @@ namespace Delay
                             ? new Uri(originalString.TrimStart('/'), UriKind.Relative)
                             : request.Uri;
 
-                        StreamResourceInfo application = Application.GetResourceStream(baseUri);
+                        StreamResourceInfo resource = Application.GetResourceStream(baseUri);
                         // A missing resource drops the request, and the image keeps its current
                         // source.
-                        if (null != application)
+                        if (null != resource)
                         {
-                            pendingCompletions.Enqueue(new PendingCompletion(request.Image, request.Uri, application.Stream));
+                            pendingCompletions.Enqueue(new PendingCompletion(request.Image, request.Uri, resource.Stream));
                         }
                     }
 

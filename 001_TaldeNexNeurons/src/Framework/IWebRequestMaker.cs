@@ -6,6 +6,6 @@ namespace TaldeNex.Neurons.Framework
     public interface IWebRequestMaker
     {
         void StartWithCredentialsAndTimeout(string requestUri, TimeSpan timeout, Action<Stream> onCompleted, Action OnTimeoutOrTechFail);
-        void Start2(string URL, Action<Stream, Exception, object> End, object state);
+        void StartWithoutTimeout(string URL, Action<Stream, Exception, object> End, object state);
     }
 }

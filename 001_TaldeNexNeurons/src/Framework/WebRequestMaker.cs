@@ -33,7 +33,7 @@ namespace TaldeNex.Neurons.Framework
             var request = (HttpWebRequest) HttpWebRequest.Create(requestUri);
 
             request.Method = "GET";
-            var ia = request.BeginGetResponse((result) =>
+            request.BeginGetResponse((result) =>
             {
                 // WP7 Silverlight apears to be executing the callback immediately (i.e. when HaveResponse = false)
                 if (!request.HaveResponse)
@@ -46,15 +46,15 @@ namespace TaldeNex.Neurons.Framework
                 try
                 {
                     WebResponse response = request.EndGetResponse(result);
-                    Stream d = response.GetResponseStream();
+                    Stream responseStream = response.GetResponseStream();
 
                     // A response stream that cannot be read counts as a failure.
                     // The flag is set before onCompleted runs, so an exception it throws is not also
                     // reported as a failure. A response that nobody reads is closed.
-                    if (d.CanRead)
+                    if (responseStream.CanRead)
                     {
                         if (requestState.TryMarkInvoked(true))
-                        onCompleted(d);
+                        onCompleted(responseStream);
                         else
                             response.Close();
                     }
@@ -89,7 +89,7 @@ namespace TaldeNex.Neurons.Framework
         /// Has no timeout. The caller's state comes back as AsyncState. A null stream with a null
         /// exception means the phone was offline.
         /// </summary>
-        public void Start2(string URL, Action<Stream, Exception, object> End, object state)
+        public void StartWithoutTimeout(string URL, Action<Stream, Exception, object> End, object state)
         {
             if (this.NetworkStatusProvider.IsConnected)
             {

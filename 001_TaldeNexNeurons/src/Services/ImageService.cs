@@ -60,7 +60,7 @@ namespace TaldeNex.Neurons.Services
 
                 requestQueue.Add(key, new List<ImageServiceState>() { new ImageServiceState() { Action = action, State = state } });
             }
-            WebRequestMaker.Start2(url,
+            WebRequestMaker.StartWithoutTimeout(url,
                 (stream, ex, asyncState) => Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
                     BitmapImage bitmap = null;

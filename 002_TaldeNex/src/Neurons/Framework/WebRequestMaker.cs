@@ -27,7 +27,7 @@ namespace TaldeNex.Neurons.Framework
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(requestUri);
             request.Method = "GET";
 
-            var result = request.BeginGetResponse(result2 =>
+            request.BeginGetResponse(result =>
             {
                 // No response: report failure unless the timer has already done so.
                 if (!request.HaveResponse)
@@ -39,7 +39,7 @@ namespace TaldeNex.Neurons.Framework
 
                 try
                 {
-                    var response = request.EndGetResponse(result2);
+                    var response = request.EndGetResponse(result);
                     var responseStream = response.GetResponseStream();
                     // The open stream is handed to onCompleted and not disposed here. The flag is set
                     // before onCompleted runs, so an exception it throws is not also reported as a
@@ -84,7 +84,7 @@ namespace TaldeNex.Neurons.Framework
         /// <summary>
         /// No timeout here. End gets the stream or the exception; offline it gets two nulls.
         /// </summary>
-        public void Start2(string URL, Action<Stream,Exception,object> End, object state)
+        public void StartWithoutTimeout(string URL, Action<Stream,Exception,object> End, object state)
         {
             if (!NetworkStatusProvider.IsConnected)
             {

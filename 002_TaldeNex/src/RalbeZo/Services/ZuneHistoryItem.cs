@@ -6,10 +6,10 @@ namespace TaldeNex.RalbeZo.Services
     /// </summary>
     public class ZuneHistoryItem
     {
-        public ZuneHistoryItem(string title, string title2, string imagePath, string source, string tag)
+        public ZuneHistoryItem(string title, string hubTitle, string imagePath, string source, string tag)
         {
             Title = title;
-            HubTitle = title2;
+            HubTitle = hubTitle;
             ImagePath = imagePath;
             Source = source;
             Tag = tag;

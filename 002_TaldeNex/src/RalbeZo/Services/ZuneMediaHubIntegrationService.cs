@@ -29,7 +29,7 @@ namespace TaldeNex.RalbeZo.Services
             var image = new Uri(item.ImagePath, UriKind.RelativeOrAbsolute);
             if (image.IsAbsoluteUri)
             {
-                WebRequestMaker.Start2(item.ImagePath, (stream, ex, state) => WriteToMediaHub(item, stream), null);
+                WebRequestMaker.StartWithoutTimeout(item.ImagePath, (stream, ex, state) => WriteToMediaHub(item, stream), null);
                 return;
             }
             var resource = Application.GetResourceStream(new Uri(item.ImagePath.TrimStart('/'), UriKind.Relative));

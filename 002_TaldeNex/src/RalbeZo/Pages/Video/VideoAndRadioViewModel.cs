@@ -134,7 +134,7 @@ namespace TaldeNex.RalbeZo.Pages.Video
         private void PlayVideoFromRawDataAndWriteToZuneHub()
         {
             var youTubeId = Regex.Match(Video.YouTubeUrl.OriginalString, @"[?&]v=([^&#]+)").Groups[1].Value;
-            WebRequestMaker.Start2(YouTubeLowResGetter + youTubeId, (stream, error, state) =>
+            WebRequestMaker.StartWithoutTimeout(YouTubeLowResGetter + youTubeId, (stream, error, state) =>
             {
                 if (stream == null)
                 {

@@ -26,7 +26,7 @@ namespace TaldeNex.RalbeZo.Pages.Video
             // Cached at construction, as the photos page does, so the first "show" restores it.
             _cachedAppBar = ApplicationBar;
             // The app bar toggle runs 200 ms after the media bar message arrives.
-            IoC.Get<IMessenger>().Register<MediaBarVisiblityChangedMessage>(this, msg => DispatcherTimerHelper.On(TimeSpan.FromMilliseconds(200), () => OnPhotosDetailsPaneVisiblityChanged(msg)));
+            IoC.Get<IMessenger>().Register<MediaBarVisiblityChangedMessage>(this, msg => DispatcherTimerHelper.On(TimeSpan.FromMilliseconds(200), () => OnMediaBarVisiblityChanged(msg)));
             IoC.Get<IMessenger>().Register<SetVideoPlayerCurrentPlaybackPositionMessage>(this, msg => smfPlayer.SeekToPosition(msg.Content));
 
             IsolatedStorageHelper = IoC.Get<IIsolatedStorageHelper>();
@@ -55,7 +55,7 @@ namespace TaldeNex.RalbeZo.Pages.Video
         /// A false message caches the current app bar and hides it; a true message puts the cached
         /// bar back.
         /// </summary>
-        private void OnPhotosDetailsPaneVisiblityChanged(MediaBarVisiblityChangedMessage obj)
+        private void OnMediaBarVisiblityChanged(MediaBarVisiblityChangedMessage obj)
         {
             if (obj.Content)
             {

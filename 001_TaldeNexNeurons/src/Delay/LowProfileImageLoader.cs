@@ -187,7 +187,7 @@ namespace Delay
                     // package, with a leading '/' stripped before lookup.
                     if (request.Uri.IsAbsoluteUri) // Handle web response requests.
                     {
-                        HttpWebRequest requestHttp = (HttpWebRequest)WebRequest.CreateHttp(request.Uri);
+                        HttpWebRequest requestHttp = WebRequest.CreateHttp(request.Uri);
                         requestHttp.AllowReadStreamBuffering = true; // Buffer the response stream.
                         // The response callback runs on a request thread and only queues the
                         // result. EndGetResponse is called later on this worker.

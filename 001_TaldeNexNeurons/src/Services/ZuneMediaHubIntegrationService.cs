@@ -107,14 +107,14 @@ namespace TaldeNex.Neurons.Services
                 Height = height
             };
             // UniformToFill crops the picture to fill the square rather than leaving bars.
-            var image1 = new Image
+            var tileImage = new Image
             {
                 Source = image,
                 Stretch = Stretch.UniformToFill,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 VerticalAlignment = VerticalAlignment.Stretch
             };
-            gridToRender.Children.Add(image1);
+            gridToRender.Children.Add(tileImage);
             // Layout must run first, or the grid has no size when WriteableBitmap renders it.
             gridToRender.UpdateLayout();
 
@@ -153,8 +153,7 @@ namespace TaldeNex.Neurons.Services
             var historyTitle = NavigationContext.QueryString["historyTitle"];
             var yt = new Uri(NavigationContext.QueryString["historyYouTubeUrl"]);
 
-            var vidVM = new VideoItemViewModel(yt, historyTitle);
-            return vidVM;
+            return new VideoItemViewModel(yt, historyTitle);
         }
     }
 }

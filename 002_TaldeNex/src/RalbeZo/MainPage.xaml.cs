@@ -44,7 +44,7 @@ namespace TaldeNex.RalbeZo
             // SplashMediaStateChanged command.
             splashMediaElement.CurrentStateChanged += (s, args) =>
             {
-                VM.SplashMediaState = (System.Windows.Media.MediaElementState) splashMediaElement.CurrentState;
+                VM.SplashMediaState = splashMediaElement.CurrentState;
                 VM.SplashMediaStateChanged.Execute(null);
             };
 

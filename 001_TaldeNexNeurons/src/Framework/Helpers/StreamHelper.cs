@@ -36,8 +36,7 @@ namespace TaldeNex.Neurons.Framework.Helpers
         public static Stream ToStream(this string str)
         {
             var bytes = Encoding.Unicode.GetBytes(str);
-            var stream = new MemoryStream(bytes);
-            return stream;
+            return new MemoryStream(bytes);
         }
     }
 }

@@ -123,8 +123,7 @@ namespace TaldeNex.Neurons.Framework
 		/// </summary>
 		public void BeginInvokeOnUIThreadAtEndOfQueue(Action action)
 		{
-			System.Windows.Threading.Dispatcher dispatcher = Deployment.Current.Dispatcher;
-			dispatcher.BeginInvoke(action);
+			Deployment.Current.Dispatcher.BeginInvoke(action);
 		}
 
 		/// <summary>

@@ -11,8 +11,7 @@ namespace TaldeNex.RalbeZo.Framework
             {
                 try
                 {
-                    var settings = IsolatedStorageSettings.ApplicationSettings;
-                    return settings;
+                    return IsolatedStorageSettings.ApplicationSettings;
                 }
                 catch
                 {

@@ -25,8 +25,7 @@ namespace TaldeNex.Neurons.Framework.Helpers
         {
             // Encodes as UTF-16, so "ab" gives 4 bytes.
             var requestDataBytes = Encoding.Unicode.GetBytes(str);
-            var requestStream = new MemoryStream(requestDataBytes);
-            return requestStream;
+            return new MemoryStream(requestDataBytes);
         }
     }
 }

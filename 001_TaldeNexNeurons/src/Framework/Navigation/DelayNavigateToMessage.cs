@@ -5,8 +5,8 @@ namespace TaldeNex.Neurons.Framework.Navigation
     public class DelayNavigateToMessage : NavigateToMessage
     {
         /// <summary>
-        /// Defaults to one second. The constructor at line 88 repeats this default, so change both
-        /// together.
+        /// Defaults to one second. The constructor that takes an action repeats this default, so
+        /// change both together.
         /// </summary>
         public DelayNavigateToMessage(NavigationTarget navigationTarget) : this(navigationTarget, TimeSpan.FromSeconds(1))
         { }

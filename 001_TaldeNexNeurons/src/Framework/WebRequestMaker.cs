@@ -54,7 +54,7 @@ namespace TaldeNex.Neurons.Framework
                     if (responseStream.CanRead)
                     {
                         if (requestState.TryMarkInvoked(true))
-                        onCompleted(responseStream);
+                            onCompleted(responseStream);
                         else
                             response.Close();
                     }
